@@ -1,0 +1,12 @@
+namespace DriverFaceBrimeno.Entity
+{
+    internal class People
+    {
+        public List<PersonRonda> listaPessoas {get; set; }
+
+        public People()
+        {
+
+        }
+    }
+}

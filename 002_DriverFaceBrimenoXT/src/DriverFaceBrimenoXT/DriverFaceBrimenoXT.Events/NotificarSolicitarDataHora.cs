@@ -1,0 +1,17 @@
+using System;
+using CydeVik.Evento;
+
+namespace DriverFaceBrimenoXT.Events
+{
+    public class NotificarSolicitarDataHora : EventArgs
+    {        
+        public int Dispositivo { get; set; }
+        public byte NumeroMensagem { get; set; }
+
+        public NotificarSolicitarDataHora(byte numeroMensagem,int dispoitivo)
+        {
+            NumeroMensagem = numeroMensagem;
+            Dispositivo = dispoitivo;
+        }
+    }
+}

@@ -1,0 +1,48 @@
+using System;
+using CydeVik.LOG;
+using CydeVik.Sockets;
+
+namespace CydeVik.DriverCliente.Recepcao
+{
+    public class M06_08_Digital_Input_Status : MsgRespostaSenior
+    {
+        public override void FormarRetorno()
+        {
+            try
+            {
+                M06_08_Digital_Input_Status msg = new M06_08_Digital_Input_Status();
+                msg.Conteudo = this.Conteudo;
+                msg.Numero = this.Numero;
+                msg.BufferOriginal = this.BufferOriginal;
+                msg.TamanhoCabecalho = this.TamanhoCabecalho;
+                msg.Mensagem = this.Mensagem;
+                msg.TamanhoMensagem = this.TamanhoMensagem;
+                System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(ExecutarThread), msg);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+        void ExecutarThread(object o)
+        {
+            try
+            {
+                System.Threading.Thread.Sleep(1);
+                M06_08_Digital_Input_Status msg = (M06_08_Digital_Input_Status)o;
+                byte Numero = msg.Numero;
+                byte[] byteArray = new byte[msg.Conteudo.Length];
+
+                System.Array.Copy(msg.Conteudo, byteArray, msg.Conteudo.Length);
+                int Dispositivo = BitConverter.ToInt32(DeslocaArrayBytesNumeros(ref byteArray, 4), 0);
+
+                Driver.RaiseM06_08SolicitaStatusSaida(Numero,Dispositivo);
+
+            }
+            catch(Exception ex)
+            {
+                LOGManager.GetInstance().GravaLogException(new System.Exception($"M06_08_Digital_Input_Status -> {ex.Message}"));
+            }
+        }
+    }
+}

@@ -1,0 +1,50 @@
+using System;
+
+namespace CydeVik.Entidades
+{
+    public class NotificaRecurso
+    {
+        private int dispositivo;
+        private DateTime data;
+        private short gmt;
+        private byte online;
+        private byte porcentagem;
+        private byte tipoRecurso;
+
+        public int Dispositivo
+        {
+            get { return dispositivo; }
+            set { dispositivo = value; }
+        }
+
+        public DateTime Data
+        {
+            get { return data; }
+            set { data = value; }
+        }
+
+        public short Gmt
+        {
+            get { return gmt; }
+            set { gmt = value; }
+        }
+
+        public byte Online
+        {
+            get { return online; }
+            set { online = value; }
+        }
+
+        public byte Porcentagem
+        {
+            get { return porcentagem; }
+            set { porcentagem = value; }
+        }
+
+        public byte TipoRecurso
+        {
+            get { return tipoRecurso; }
+            set { tipoRecurso = value; }
+        }
+    }
+}

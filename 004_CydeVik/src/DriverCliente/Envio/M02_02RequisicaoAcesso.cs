@@ -1,0 +1,164 @@
+using System;
+using System.Collections;
+using CydeVik.Entidades;
+
+namespace CydeVik.DriverCliente.Envio
+{
+    public class M02_02RequisicaoAcesso : MsgEnvioSenior
+    {
+        byte[] leitor;
+        byte[] data;
+        byte[] gmt;
+        Byte feriado;
+        byte[] cartao;
+        byte[] pessoa;
+        byte[] placaVeiculo = new byte[10];
+        RequisicaoAcesso requisicaoAtual;
+        uint tamanhoPacote;
+
+        public byte[] Leitor { get => leitor; set => leitor = value; }
+        public byte[] Data { get => data; set => data = value; }
+        public byte[] Gmt { get => gmt; set => gmt = value; }
+        public byte Feriado { get => feriado; set => feriado = value; }
+        public byte[] Cartao { get => cartao; set => cartao = value; }
+        public byte[] Pessoa { get => pessoa; set => pessoa = value; }
+        public byte[] PlacaVeiculo { get => placaVeiculo; set => placaVeiculo = value; }
+
+        public M02_02RequisicaoAcesso(byte numero, RequisicaoAcesso requisicao)
+        {
+            requisicaoAtual = requisicao;
+            this.Numero = numero;
+            MontarPacote(numero, requisicao);
+        }
+
+        private void MontarPacote(byte numero, RequisicaoAcesso requisicao)
+        {
+            requisicaoAtual = requisicao;
+            uint TamanhoPersonID = 1; // 1 periferico
+
+            this.Numero = numero;
+            this.Tipo = (int)Objeto.Acesso;
+            this.Codigo = (int)EnvioAcesso.RequisicaoAcesso;
+
+            TamanhoCabecalho = BitConverter.GetBytes((UInt16)Constantes.Checagem.TamanhoMsgCabecalhoPadrão);
+
+            leitor = BitConverter.GetBytes(requisicao.Leitor);
+            data = BitConverter.GetBytes(Utils.ConverterDataParaNumero(requisicao.Data));
+            gmt = BitConverter.GetBytes(requisicao.Gmt);
+            feriado = requisicao.Feriado;
+            cartao = BitConverter.GetBytes(requisicao.Cartao);
+
+            if(requisicao.Pessoa != "" && requisicao.Pessoa != null)
+                pessoa = System.Text.Encoding.Default.GetBytes(requisicao.Pessoa);
+            else
+                pessoa = new byte[23];
+
+            if (requisicao.placaVeiculo != null && requisicao.placaVeiculo!="")
+                PlacaVeiculo = System.Text.Encoding.Default.GetBytes(requisicao.placaVeiculo.PadLeft(23, '0'));
+            else
+                PlacaVeiculo = new byte[10];
+
+            tamanhoPacote = (UInt32)(Constantes.Checagem.TamanhoMsgCabecalhoPadrão + leitor.Length + data.Length + gmt.Length) + TamanhoPersonID + (uint)cartao.Length + 
+                            (uint)pessoa.Length + (uint)PlacaVeiculo.Length;
+            Tamanho = BitConverter.GetBytes(tamanhoPacote);
+        }
+
+        public override IEnumerator GetEnumerator()
+        {
+            MontarPacote(Numero, requisicaoAtual);
+
+            Array.Reverse(Tamanho);
+            for (int posicao = 0; posicao < Tamanho.Length; posicao++)
+                yield return Tamanho[posicao];
+
+            yield return Numero;
+            yield return Tipo;
+            yield return Codigo;
+
+            Array.Reverse(TamanhoCabecalho);
+            for (int posicao = 0; posicao < TamanhoCabecalho.Length; posicao++)
+                yield return TamanhoCabecalho[posicao];
+
+            Array.Reverse(Leitor);
+            for (int posicao = 0; posicao < Leitor.Length; posicao++)
+                yield return Leitor[posicao];
+
+            Array.Reverse(data);
+            for (int posicao = 0; posicao < data.Length; posicao++)
+                yield return data[posicao];
+
+            Array.Reverse(gmt);
+            for (int posicao = 0; posicao < gmt.Length; posicao++)
+                yield return gmt[posicao];
+
+            yield return feriado;
+
+            Array.Reverse(cartao);
+            for (int posicao = 0; posicao < cartao.Length; posicao++)
+                yield return cartao[posicao];
+
+            for (int posicao = 0; posicao < pessoa.Length; posicao++)
+                yield return pessoa[posicao];
+
+            for (int posicao = 0; posicao < placaVeiculo.Length; posicao++)
+                yield return placaVeiculo[posicao];
+        }
+
+        public override byte[] Escrever()
+        {
+            try
+            {
+                MontarPacote(Numero, requisicaoAtual);
+                int posicao = 0;
+                byte[] pacote = new byte[tamanhoPacote];
+
+                this.AcrescentarPacote(ref posicao, ref pacote, Tamanho);
+                this.AcrescentarPacote(ref posicao, ref pacote, Numero);
+                this.AcrescentarPacote(ref posicao, ref pacote, Tipo);
+                this.AcrescentarPacote(ref posicao, ref pacote, Codigo);
+                this.AcrescentarPacote(ref posicao, ref pacote, TamanhoCabecalho);
+                this.AcrescentarPacote(ref posicao, ref pacote, leitor);
+                this.AcrescentarPacote(ref posicao, ref pacote, data);
+                this.AcrescentarPacote(ref posicao, ref pacote, gmt);
+                this.AcrescentarPacote(ref posicao, ref pacote, feriado);
+                this.AcrescentarPacote(ref posicao, ref pacote, cartao);
+                this.AcrescentarPacoteString(ref posicao, ref pacote, pessoa);
+                this.AcrescentarPacoteString(ref posicao, ref pacote, PlacaVeiculo);
+
+                return pacote;
+            }
+            catch (Exception ex)
+            {
+                throw new Exception("M02_02RequisicaoAcesso -> " + ex.Message);
+            }
+        }
+
+        public override bool ValidarMensagem(byte[] array)
+        {
+            int tamanhoPacote = this.LerArrayBytesNumeros(array, 0, 4);
+            int leitor = this.LerArrayBytesNumeros(array, 9, 4);
+
+            if (tamanhoPacote == array.Length && leitor == this.requisicaoAtual.Leitor)
+                return true;
+            return false;
+        }
+        public override string ToString()
+        {
+            try
+            {
+                return string.Format("Tamanho do Pacote {0} " +
+                    "codigo {1}_{2} " +
+                    "leitor {3} " +
+                    "cartao {4}",
+                    this.tamanhoPacote,
+                    Codigo, Tipo,
+                    this.requisicaoAtual.Leitor.ToString(),
+                    this.requisicaoAtual.Cartao.ToString());
+            }
+            catch
+            {
+                return base.ToString();
+            }
+        }
+    }
+}

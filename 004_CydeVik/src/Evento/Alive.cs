@@ -1,0 +1,12 @@
+using CydeVik.LOG;
+
+namespace CydeVik.Evento
+{
+    public class Alive : Evento
+    {
+        public Alive(byte numero)
+        {
+            this.NumeroMensagem = numero;
+        }
+    }
+}
