@@ -26,7 +26,9 @@ namespace CydeVik
             ModuloControlador = 2,
             LeitoraUnidadeIdentificacao = 3, /*Reconhecimento biométrico*/
             DispositivoEntrada = 4,
-            DispositivoSaida = 5
+            DispositivoSaida = 5,
+            Leitora = LeitoraUnidadeIdentificacao,
+            Leitor = LeitoraUnidadeIdentificacao
         }
 
         private static string nomeSistema = "DriverFacialBrimenoXT";

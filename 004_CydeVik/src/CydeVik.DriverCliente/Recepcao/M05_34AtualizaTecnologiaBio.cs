@@ -1,9 +1,7 @@
-using ProtocoloCatraca;
 using System;
 using System.Threading;
 using CydeVik.Entidades;
 using CydeVik.LOG;
-using CydeVik.Sockets;
 
 namespace CydeVik.DriverCliente.Recepcao
 {

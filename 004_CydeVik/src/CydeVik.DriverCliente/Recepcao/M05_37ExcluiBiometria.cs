@@ -1,10 +1,8 @@
-using ProtocoloCatraca;
 using System;
 using System.Collections.Generic;
 using System.Threading;
 using CydeVik.Entidades;
 using CydeVik.LOG;
-using CydeVik.Sockets;
 
 namespace CydeVik.DriverCliente.Recepcao
 {

@@ -3,7 +3,6 @@ using System.Text;
 using System.Threading;
 using CydeVik.Entidades;
 using CydeVik.LOG;
-using CydeVik.Sockets;
 
 namespace CydeVik.DriverCliente.Recepcao
 {

@@ -4,7 +4,6 @@ using System.Text;
 using System.Threading;
 using CydeVik.Entidades;
 using CydeVik.LOG;
-using CydeVik.Sockets;
 
 namespace CydeVik.DriverCliente.Recepcao
 {

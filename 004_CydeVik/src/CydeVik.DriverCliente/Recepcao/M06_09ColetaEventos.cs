@@ -1,7 +1,6 @@
 using System;
 using CydeVik.Entidades;
 using CydeVik.LOG;
-using CydeVik.Sockets;
 
 namespace CydeVik.DriverCliente.Recepcao
 {

@@ -1,6 +1,5 @@
 using System;
 using CydeVik.LOG;
-using CydeVik.Sockets;
 
 namespace CydeVik.DriverCliente.Recepcao
 {
