@@ -141,15 +141,15 @@ public class DriverCliente
                 //Carregando a quantidade de bytes que estão em processo 
                 bytesProcessados = bytesEmProcesso.Length;
 
-                if (bytesRecebidos + bytesProcessados >= 9)
+                if (bytesRecebidos > 0)
                 {
-                    if (!TratarPacoteUnico(trataBytesRecebidos))
+                    if (bytesProcessados > 0 || bytesRecebidos < 9 || !TratarPacoteUnico(trataBytesRecebidos))
                     {
                         //Aumentando o tamanho do bytes que formarão a nova mensagem. 
                         Array.Resize(ref bytesEmProcesso, trataBytesRecebidos.Length + bytesProcessados);
                         Array.Copy(trataBytesRecebidos, 0, bytesEmProcesso, bytesProcessados,
                             trataBytesRecebidos.Length);
-                        TratarPacoteRecebido();
+                        if (bytesEmProcesso.Length >= 9) TratarPacoteRecebido();
                     }
 
                     AguardandoPacote();
@@ -180,14 +180,14 @@ public class DriverCliente
             if (pacote.Length > 0)
             {
                 var respostaTamanho = new byte[4];
-                var trataBytesPacote = new byte[0];
+                var trataBytesPacote = pacote;
                 var recebido44Bytes = new byte[0];
                 //Verificando se o tamanho informado corresponde ao pacote recebido
-                var tamanhoTotalMensagem = BitConverter.ToInt32(DeslocaArrayBytesNumeros(ref pacote, 4), 0);
+                var tamanhoTotalMensagem = BitConverter.ToInt32(DeslocaArrayBytesNumeros(ref trataBytesPacote, 4), 0);
                 if (tamanhoTotalMensagem == pacote.Length)
                 {
                     tamanhoUltimoPacote = 0;
-                    ProcessarMensagem(trataBytesPacote);
+                    ProcessarMensagem(pacote);
                     return true;
                 }
             }

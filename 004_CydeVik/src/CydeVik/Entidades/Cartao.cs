@@ -9,5 +9,7 @@ namespace CydeVik.Entidades
         public int Tecnologia { get; set; }
 
         public int TipoCartao { get; set; }
+
+        public string Nome { get; set; }
     }
 }

@@ -1,0 +1,140 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using CydeVik.DriverCliente;
+using CydeVik.Evento;
+using Xunit;
+
+namespace DriverFaceService.Tests;
+
+/// <summary>
+/// DriverCliente ligado por loopback a um TcpListener que faz o papel do servidor Senior.
+/// Quadro: tamanho (4 bytes, big-endian, conta o quadro inteiro), número, instrução, comando,
+/// tamanho do cabeçalho (2 bytes, 9) e o conteúdo.
+/// </summary>
+public class DriverClienteTests : IDisposable
+{
+    private readonly TcpListener servidor = new TcpListener(IPAddress.Loopback, 0);
+    private readonly DriverCliente driver = new DriverCliente();
+    private readonly Socket conexao;
+
+    public DriverClienteTests()
+    {
+        servidor.Start();
+        Assert.True(driver.Conectar("127.0.0.1", ((IPEndPoint)servidor.LocalEndpoint).Port, 5, new byte[] { 1, 2, 3 }));
+        conexao = servidor.AcceptSocket();
+        conexao.ReceiveTimeout = 5000;
+        Assert.Equal(new byte[] { 1, 1 }, LerQuadro()[6..8]); // M01_01 autenticação
+    }
+
+    public void Dispose()
+    {
+        driver.Desconectar();
+        conexao.Close();
+        servidor.Stop();
+    }
+
+    private static byte[] Quadro(byte numero, byte instrucao, byte comando, params byte[] conteudo)
+    {
+        var quadro = new byte[9 + conteudo.Length];
+        BitConverter.GetBytes(quadro.Length).Reverse().ToArray().CopyTo(quadro, 0);
+        quadro[4] = numero;
+        quadro[5] = instrucao;
+        quadro[6] = comando;
+        quadro[8] = 9;
+        conteudo.CopyTo(quadro, 9);
+        return quadro;
+    }
+
+    private byte[] LerQuadro()
+    {
+        var tamanho = new byte[4];
+        Ler(tamanho);
+        var quadro = new byte[BitConverter.ToInt32(tamanho.Reverse().ToArray(), 0)];
+        tamanho.CopyTo(quadro, 0);
+        Ler(quadro.AsSpan(4));
+        return quadro;
+    }
+
+    private void Ler(Span<byte> destino)
+    {
+        while (destino.Length > 0)
+        {
+            int lidos = conexao.Receive(destino);
+            Assert.True(lidos > 0, "o driver fechou a conexão");
+            destino = destino[lidos..];
+        }
+    }
+
+    private static T Esperar<T>(TaskCompletionSource<T> tarefa)
+    {
+        Assert.True(tarefa.Task.Wait(5000), "evento não disparado");
+        return tarefa.Task.Result;
+    }
+
+    [Fact]
+    public void R00_00ChegaAoOnAck()
+    {
+        var ack = new TaskCompletionSource<Ack>();
+        driver.OnAckR00_00 += (s, e) => ack.TrySetResult(e);
+
+        conexao.Send(Quadro(7, 0, 0));
+
+        Assert.Equal(7, Esperar(ack).NumeroMensagem);
+    }
+
+    [Fact]
+    public void R00_01ChegaAoOnNackComOTexto()
+    {
+        var nack = new TaskCompletionSource<Nack>();
+        driver.OnNackR00_01 += (s, e) => nack.TrySetResult(e);
+        var texto = Encoding.UTF8.GetBytes("Illegal state");
+
+        conexao.Send(Quadro(8, 0, 1, [0, (byte)texto.Length, .. texto, 3]));
+
+        var recebido = Esperar(nack);
+        Assert.Equal(8, recebido.NumeroMensagem);
+        Assert.Equal("Illegal state", recebido.Descricao);
+        Assert.Equal(3, recebido.Retorno);
+    }
+
+    [Fact]
+    public void MensagemSemAssinanteRecebeNackNaoImplementado()
+    {
+        // M05_31: dispositivo, operação, cartão, tecnologia, pessoa (23), nome, pis (12), status bio
+        byte[] conteudo = [0, 0, 0, 12, 1, 0, 0, 0, 0, 0, 0, 0, 99, 1,
+            .. Encoding.ASCII.GetBytes("P1".PadRight(23)), 3, .. Encoding.ASCII.GetBytes("Ana"), .. new byte[12], 0];
+
+        conexao.Send(Quadro(21, 5, 31, conteudo));
+
+        Assert.Equal(new byte[] { 21, 0, 3 }, LerQuadro()[4..7]); // R00_03 recebida
+        var nack = LerQuadro();
+        Assert.Equal(new byte[] { 21, 0, 1 }, nack[4..7]);
+        Assert.Equal("Comando não implementado no Driver.", Encoding.UTF8.GetString(nack, 11, nack[10]));
+    }
+
+    [Fact]
+    public void DoisQuadrosNumaLeituraEUmQuadroEmDuasLeiturasSaoDecodificados()
+    {
+        var numeros = new List<byte>();
+        var tres = new TaskCompletionSource<bool>();
+        driver.OnAckR00_00 += (s, e) =>
+        {
+            lock (numeros)
+            {
+                numeros.Add(e.NumeroMensagem);
+                if (numeros.Count == 3) tres.TrySetResult(true);
+            }
+        };
+
+        conexao.Send([.. Quadro(1, 0, 0), .. Quadro(2, 0, 0)]);
+        Thread.Sleep(300);
+        var partido = Quadro(3, 0, 0);
+        conexao.Send(partido[..5]);
+        Thread.Sleep(300);
+        conexao.Send(partido[5..]);
+
+        Esperar(tres);
+        Assert.Equal(new byte[] { 1, 2, 3 }, numeros.OrderBy(n => n));
+    }
+}
