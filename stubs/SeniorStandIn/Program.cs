@@ -135,6 +135,7 @@ internal static class Program
         }
         catch (Exception ex) when (ex is IOException || ex is ObjectDisposedException) { }
         Log("driver desconectado");
+        lock (trava) if (driver == rede) driver = null;
         cliente.Close();
     }
 
