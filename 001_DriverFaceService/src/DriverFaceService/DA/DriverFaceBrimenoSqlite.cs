@@ -11,7 +11,6 @@ using System.Linq;
 using DriverFaceBrimeno.Entity;
 using CydeVik.Entidades;
 using RegistroDriverFace;
-using DriverFaceService.Msg;
 
 namespace DriverFaceService.DA
 {

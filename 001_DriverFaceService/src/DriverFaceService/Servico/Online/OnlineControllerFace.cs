@@ -4,7 +4,6 @@ using DriverFaceService.Facial.Comando;
 using DriverFaceService.Provedor.Entidade;
 using DriverFaceService.Servico.BI.Dominio;
 using DriverFaceService.Servico.BI.Entidade;
-using DriverFaceService.Servico.Online.Dados;
 using DriverFaceBrimeno.Entity;
 using DriverFaceBrimeno.Events;
 using RegistroDriverFace;
@@ -18,20 +17,13 @@ using CydeVik.Entidades;
 using CydeVik.Evento;
 using WebSocketSharp;
 using static DriverFaceService.Servico.BI.Entidade.LeitorFacial;
-using static DriverFaceService.Servico.BI.Entidade.MacObter;
-using static CydeVik.DriverCliente.Recebimento.ControllerPacote;
 using Ack = CydeVik.Evento.Ack;
 using Alive = CydeVik.Evento.Alive;
 
 using DriverFaceService.Facial.BI.Entidade;
 
-using Endereco = DriverFaceService.Servico.BI.Entidade.Endereco;
 
 using DriverFaceBrimeno.Controller;
-using static CydeVik.DriverCliente.ControllerTopDriver;
-using CydeVik.Utils;
-using DriverFaceService.Servico.Online.Resposta;
-using CydeVik.Entidades.Dispositivos;
 
 namespace DriverFaceService.Servico.Online
 {

@@ -3,14 +3,12 @@ using System.Collections.Generic;
 using DriverFaceService.Servico.BI.Dominio;
 using WebSocketSharp;
 using RegistroDriverFace;
-using DriverFaceService.Servico.Tabelas;
 using DriverFaceService.Facial.Comando;
 using DriverFaceService.Facial.BI.Entidade;
 using DriverFaceService.Facial.WebSocket;
 using DriverFaceService.Provedor;
 using DriverFaceService.Servico.Online;
 using DriverFaceService.Servico.BI.Entidade;
-using DriverFaceService.Facial.BI.Dominio;
 using CydeVik.Entidades;
 
 namespace DriverFaceService.Servico.BI.Entidade

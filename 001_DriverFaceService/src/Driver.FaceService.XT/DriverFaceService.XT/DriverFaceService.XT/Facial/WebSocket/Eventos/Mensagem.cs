@@ -10,7 +10,6 @@ using WebSocketSharp;
 using WebSocketSharp.Server;
 using DriverFaceService.Provedor.Entidade;
 using DriverFaceService.Provedor;
-using DriverFaceService.Provedor.Funcoes.Devices;
 using DriverFaceService.Servico.BI.Dominio;
 
 namespace DriverFaceService.Facial.WebSocket

@@ -1,0 +1,6 @@
+namespace DriverFaceService.Facial.Comando
+{
+    public class RetornoCMD : RespostaComando
+    {
+    }
+}
