@@ -5,6 +5,7 @@ using Newtonsoft.Json.Linq;
 using System;
 using DriverFaceService.Facial.Comando;
 using DriverFaceService.Facial.BI.Entidade;
+using DriverFaceService.Servico;
 using System.Text.Json;
 
 namespace DriverFaceService.Facial.WebSocket
