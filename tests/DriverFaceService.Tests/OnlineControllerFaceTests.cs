@@ -6,11 +6,12 @@ using System.Net.WebSockets;
 using System.Text;
 using DriverFace;
 using Microsoft.Extensions.Logging.Abstractions;
+using Xunit;
 
 namespace DriverFaceService.Tests
 {
     /// <summary>
-    /// Senior de teste em 127.0.0.1: responde M01_01 com R01_01 e M01_02 com R00_04 (um leitor facial, id 10,
+    /// Senior de teste em 127.0.0.1: responde M01_01 (que traz o protocolo antes da instrução) com R01_01 e M01_02 com R00_04 (um leitor facial, id 10,
     /// IP 127.0.0.1, TIPO 7) e guarda os quadros que o driver envia. Enviar() manda outro quadro ao driver.
     /// </summary>
     public class SeniorTeste
@@ -66,7 +67,7 @@ namespace DriverFaceService.Tests
                 tamanho.CopyTo(quadro, 0);
                 fluxo.ReadExactly(quadro, 4, quadro.Length - 4);
                 Recebidos.Add(quadro);
-                if (quadro[5] == 1 && quadro[6] == 1)
+                if (quadro[5] == CydeVik.Utils.PROTOCOLO_SENIOR && quadro[6] == 1 && quadro[7] == 1)
                     Enviar(Quadro(1, 1, 1, 0));
                 else if (quadro[5] == 1 && quadro[6] == 2)
                     Enviar(ListaDispositivos(2));
@@ -98,7 +99,7 @@ namespace DriverFaceService.Tests
                 using (var conexao = new SQLiteConnection("data source=" + Base))
                 {
                     conexao.Open();
-                    new SQLiteCommand(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "DriverFaceService/DA/DB/DriverFaceBrimeno.sql")), conexao).ExecuteNonQuery();
+                    new SQLiteCommand(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "DB/DriverFaceBrimeno.sql")), conexao).ExecuteNonQuery();
                 }
                 var livre = new TcpListener(IPAddress.Loopback, 0);
                 livre.Start();
@@ -135,12 +136,12 @@ namespace DriverFaceService.Tests
     public class OnlineControllerFaceTests
     {
         [Fact]
-        public void StartAutenticaGuardaOLeitorDoR00_04EAbreAPortaDosLeitores()
+        public async Task StartAutenticaGuardaOLeitorDoR00_04EAbreAPortaDosLeitores()
         {
             ServicoTeste.Iniciar();
 
             var recebidos = ServicoTeste.Senior.Recebidos.ToArray();
-            Assert.Contains(recebidos, q => q[5] == 1 && q[6] == 1);
+            Assert.Contains(recebidos, q => q[5] == CydeVik.Utils.PROTOCOLO_SENIOR && q[6] == 1 && q[7] == 1);
             Assert.Contains(recebidos, q => q[5] == 1 && q[6] == 2);
             using (var conexao = new SQLiteConnection("data source=" + ServicoTeste.Base))
             {
@@ -149,7 +150,7 @@ namespace DriverFaceService.Tests
             }
             using (var leitor = new ClientWebSocket())
             {
-                leitor.ConnectAsync(new Uri($"ws://127.0.0.1:{ServicoTeste.PortaLeitor}/pub/chat"), CancellationToken.None).Wait(5000);
+                await leitor.ConnectAsync(new Uri($"ws://127.0.0.1:{ServicoTeste.PortaLeitor}/pub/chat"), new CancellationTokenSource(5000).Token);
                 Assert.Equal(WebSocketState.Open, leitor.State);
             }
         }
