@@ -80,7 +80,7 @@ public sealed class Execucao : IDisposable
 
     private static string Saida(string projeto, string nome)
     {
-        var configuracao = new DirectoryInfo(AppContext.BaseDirectory).Parent.Parent.Name;
+        var configuracao = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd('/')).Parent.Name;
         return Path.Combine(Raiz, projeto, "bin", configuracao, "net10.0", nome + ".dll");
     }
 
