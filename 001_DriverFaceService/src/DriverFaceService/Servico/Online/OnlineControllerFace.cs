@@ -99,9 +99,9 @@ namespace DriverFaceService.Servico.Online
                     new CarregaInformacoes().CarregaConfiguracoesGerais(registro);
                     CarregarDispositivos();
                     manager = DriverFaceBrimeno.Controller.Manager.GetInstance();
+                    IniciaEventosDriver();
                     if (manager.ConectarDriver(maquina.registro.Projeto))
                     {
-                        IniciaEventosDriver();
                         var now = DateTime.Now;
                         do
                         {
