@@ -19,16 +19,16 @@ public class UsuariosLeitorTests
     {
         using var e = new Execucao();
         e.ConectarLeitor();
-        e.Senior.Digitar("cartoes 1 0 1001 1003:3");
+        e.Senior.Digitar("cartoes 1 0 1001 12345678:3");
         e.Senior.Esperar(@"<- M00_00Ack n=1");
         e.Leitor.Esperar(@"<- \{""cmd"":""getdevcap""\}");
         e.Leitor.Esperar(@"<- \{""cmd"":""setuserinfo"",""enrollid"":1001,.*""backupnum"":50");
         e.Leitor.Esperar(@"<- \{""cmd"":""getdevcap""\}");
-        e.Leitor.Esperar(@"-> \{""ret"":""setuserinfo"",""result"":true,""enrollid"":1003,""backupnum"":11");
+        e.Leitor.Esperar(@"-> \{""ret"":""setuserinfo"",""result"":true,""enrollid"":12345678,""backupnum"":11");
         e.Leitor.Digitar("usuarios");
         e.Leitor.Esperar("2 usuários, 1 faces");
         e.Leitor.Esperar(@"1001 .* face\(");
-        e.Leitor.Esperar(@"1003 .* cartão=1003");
+        e.Leitor.Esperar(@"12345678 .* cartão=8106606");
         Assert.Equal(2, Contar(e, "PessoaLeitorFacial"));
         for (int i = 0; i < 50 && Contar(e, "Comandos") > 0; i++) Thread.Sleep(100);
         Assert.Equal(0, Contar(e, "Comandos"));
