@@ -4,7 +4,8 @@
 // - TCP em 127.0.0.1:--porta (PortaServidorSenior): responde M01_01 com R01_01, M01_02 com R00_04 montado do arquivo de
 //   dispositivos, M02_02 com R02_02 (liberado quando o cartão foi enviado àquele dispositivo pela lista de cartões),
 //   M04_04 com R04_04 (seu relógio, UTC) e confirma (R00_00) as notificações; imprime cada quadro recebido decodificado;
-// - comandos digitados na entrada padrão enviam as mensagens do Senior ("ajuda" lista), "hex ..." envia um quadro bruto;
+// - comandos digitados na entrada padrão enviam as mensagens do Senior ("ajuda" lista), "hex ..." envia um quadro bruto,
+//   "silencio" deixa as M02_02 sem resposta (o autorizador que não responde) até ser digitado de novo;
 // - HTTP em 127.0.0.1:--porta-http (PortaComunicacaoSenior): servlet/pessoas/data/ e servlet/fotos/?idtpes=N.
 // Uso: SeniorStandIn --porta 5000 --porta-http 8080 [--dispositivos ARQ.json] [--pessoas ARQ.json] [--fotos PASTA] [--driver N]
 // (porta 0 = uma porta livre, informada na linha "pronto").
@@ -73,6 +74,7 @@ internal static class Program
     private static JsonArray dispositivos, pessoas;
     private static string pastaFotos;
     private static long? codigoDriver;
+    private static bool silencio;
 
     private static void Main(string[] args)
     {
@@ -171,6 +173,9 @@ internal static class Program
                 var r = new Escritor().N(0, 1);
                 EscreverDispositivos(r, null);
                 Enviar(num, 0, 4, r.N(0, 1));
+                break;
+            case (2, 2) when silencio:
+                Log("   silencio: M02_02 sem resposta");
                 break;
             case (2, 2):
                 ResponderAcesso(num, (int)Convert.ToInt64(v["leitor"]), Convert.ToInt64(v["cartao"]));
@@ -354,6 +359,7 @@ internal static class Program
   faces DISP PESSOA[:CPF]...           M05_44
   datafoto PESSOA [DATA]               muda a data da foto no Senior Ronda (padrão: agora)
   hex BYTES...                         envia um quadro bruto
+  silencio                             deixa de responder M02_02 (de novo: volta a responder)
   (o nome da mensagem, ex. M05_03, também serve de comando)";
 
     private static void LerComandos()
@@ -442,6 +448,10 @@ internal static class Program
                 var data = a.Length > 1 ? DateTime.Parse(a[1]) : DateTime.Now;
                 lock (trava) alvo["dataFoto"] = data.ToString("yyyy-MM-ddTHH:mm:ss");
                 Log($"pessoa {a[0]}: dataFoto {alvo["dataFoto"]}");
+                break;
+            case "silencio":
+                silencio = !silencio;
+                Log(silencio ? "M02_02 sem resposta" : "M02_02 respondidas");
                 break;
             case "hex": EnviarBruto(Convert.FromHexString(string.Concat(a))); break;
             case "ajuda": Console.WriteLine(Ajuda); break;
