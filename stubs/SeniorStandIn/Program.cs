@@ -199,7 +199,7 @@ internal static class Program
         // tipoRetorno, subRetorno (1 permitido, 17 crachá não encontrado), tipoPessoa, itens de smart card (i2)
         var w = new Escritor().N(liberado ? 1 : 2, 1).N(liberado ? 1 : 17, 1).N(1, 1).N(0, 2);
         if (liberado)
-            w.B(Fixo(NomeDaPessoa(pessoa) ?? "Acesso liberado", 32, false, '\0')).N(0, 1).N(0, 1).N(0, 1).N(0, 1);
+            w.B(Fixo(NomeDaPessoa(pessoa) ?? "Acesso liberado", 32, false, ' ')).N(0, 1).N(0, 1).N(0, 1).N(0, 1);
         Enviar(num, 2, 2, w);
     }
 
