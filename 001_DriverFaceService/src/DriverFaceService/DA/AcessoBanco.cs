@@ -45,7 +45,7 @@ namespace DriverFaceService.DA
 
         protected string ValidarDadoString(object dado)
         {
-            return dado == null || dado == DBNull.Value ? "" : dado.ToString();
+            return dado == null || dado == DBNull.Value ? "" : dado.ToString().Trim();
         }
 
         protected bool ValidarDadoBool(object dado)

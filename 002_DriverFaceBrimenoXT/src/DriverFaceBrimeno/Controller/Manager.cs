@@ -88,7 +88,7 @@ namespace DriverFaceBrimeno.Controller
         }
         public void StartDriverRep(List<PersonRonda> people)
         {
-            
+            seniorRonda.persons = people;
         }
         public byte[] SearchPhoto(string idPerson)
         {
@@ -124,12 +124,16 @@ namespace DriverFaceBrimeno.Controller
     {
         RegistroConf reg = new RegistroConf();
         DriverFaceBrimeno.Service.CommunicationHTTPSeniorRonda commRonda;
-        List<Entity.PersonRonda> persons = new List<PersonRonda>();
+        internal List<Entity.PersonRonda> persons = new List<PersonRonda>();
+        System.Timers.Timer timer;
         
         internal void Sync(RegistroConf record)
         {
             this.reg = record;
             commRonda = new Service.CommunicationHTTPSeniorRonda(record);
+            timer = new System.Timers.Timer(record.IntervaloSincronizacaoRonda * 1000);
+            timer.Elapsed += CallDatesPhotos;
+            timer.Start();
         }
 
 

@@ -34,6 +34,7 @@ namespace RegistroDriverFace
                     registro.PortaLeitor = new ValorRegistro() { Valor = Convert.ToInt32(chave.GetValue("PortaLeitor")) };
                 registro.LogMesesApagar = Convert.ToInt32(chave.GetValue("LogMesesApagar"));
                 registro.LogCaminho = Convert.ToString(chave.GetValue("LogCaminho"));
+                registro.IntervaloSincronizacaoRonda = Convert.ToInt32(chave.GetValue("IntervaloSincronizacaoRonda") ?? 60);
                 return registro;
             }
             catch (Exception)

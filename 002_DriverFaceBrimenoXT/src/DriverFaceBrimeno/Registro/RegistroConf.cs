@@ -18,6 +18,10 @@ namespace RegistroDriverFace
         public ValorRegistro PortaLeitor { get; set; }
         public int LogMesesApagar { get; set; }
         public string LogCaminho { get; set; }
+        /// <summary>
+        /// Segundos entre as sincronizações das datas das fotos com o Senior Ronda (padrão 60)
+        /// </summary>
+        public int IntervaloSincronizacaoRonda { get; set; }
     }
 
     public class ValorRegistro

@@ -7,7 +7,8 @@ CREATE TABLE LeitorFacial (
     Sincronizado BOOLEAN,
     Gmt INTEGER,
     UsuarioAdmin TEXT,
-    SenhaAdmin TEXT
+    SenhaAdmin TEXT,
+    UltimaSincronizacao TEXT
 );
 
 CREATE TABLE PessoaLeitorFacial (

@@ -1253,6 +1253,7 @@ namespace DriverFaceService.Servico.Online
                                     leitorBase.UltimaSincronizacao = DateTime.Now;
                                     driverQuerys.AtualizaDataSincronizacao(leitorBase);
                                     leitorBase.Sincronizado = true;
+                                    ComunicacaoLeitorFacial.ExecutarComando(leitorBase);
                                 }
                             }
                         }
@@ -1545,6 +1546,7 @@ namespace DriverFaceService.Servico.Online
                 conexao.Senha = "";
                 conexao.TipoBanco = 1;
                 Sistema = new DriverFaceBrimenoSqlite();
+                driverQuerys = new DriverQuerysSqlite();
                 ConexaoDao.GetInstance(conexao);
 
                 return true;
