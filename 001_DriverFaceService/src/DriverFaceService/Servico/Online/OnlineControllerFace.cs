@@ -364,7 +364,7 @@ namespace DriverFaceService.Servico.Online
             try
             {
                 var device = Leitores.Find(a => a.Id == e.Dispositivos);
-                if (device != null && device.Cliente.State == WebSocketState.Open)
+                if (device != null && device.Cliente?.State == WebSocketState.Open)
                 {
                     Sistema.ExcluirFeriados(e.Dispositivos);
                     Utils.logComunicacao($"O dispositivo {e.Dispositivos} excluiu os feriados. Mensagem {e.NumeroMensagem}.");
@@ -384,7 +384,7 @@ namespace DriverFaceService.Servico.Online
         private void DriverCliente_OnListarFeriadosM05_02(object sender, ListaFeriados e)
         {
             var device = Leitores.Find(a => a.Id == e.Dispositivo);
-            if (device != null && device.Cliente.State == WebSocketState.Open)
+            if (device != null && device.Cliente?.State == WebSocketState.Open)
             {
                 Sistema.ExcluirFeriados(e.Dispositivo);
                 foreach (var feriado in e.Feriado)
@@ -403,7 +403,7 @@ namespace DriverFaceService.Servico.Online
         private void DriverCliente_OnHabilitarSaidaM06_06(object sender, HabilitaSaida e)
         {
             var device = Leitores.Find(a => a.Id == e.Dispositivo);
-            if (device != null && device.Cliente.State == WebSocketState.Open)
+            if (device != null && device.Cliente?.State == WebSocketState.Open)
             {
                 ComunicacaoLeitorFacial.LiberarAcesso(device);
                 manager.Processou(e.NumeroMensagem);
@@ -417,7 +417,7 @@ namespace DriverFaceService.Servico.Online
         private void DriverCliente_OnDesbloqueiaDispositivoM06_03(object sender, DesbloqueiaDispositivo e)
         {
             var device = Leitores.Find(a => a.Id == e.Dispositivo);
-            if (device != null && device.Cliente.State == WebSocketState.Open)
+            if (device != null && device.Cliente?.State == WebSocketState.Open)
             {
                 ComunicacaoLeitorFacial.DesbloquearDispositivo(device);
                 manager.Processou(e.NumeroMensagem);
@@ -431,7 +431,7 @@ namespace DriverFaceService.Servico.Online
         private void DriverCliente_OnBloqueiaDispositivoM06_02(object sender, BloqueiaDispositivo e)
         {
             var device = Leitores.Find(a => a.Id == e.Dispositivo);
-            if (device != null && device.Cliente.State == WebSocketState.Open)
+            if (device != null && device.Cliente?.State == WebSocketState.Open)
             {
                 ComunicacaoLeitorFacial.BloquearDispositivo(device);
                 manager.Processou(e.NumeroMensagem);
