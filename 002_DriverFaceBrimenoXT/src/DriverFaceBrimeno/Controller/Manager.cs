@@ -174,7 +174,7 @@ namespace DriverFaceBrimeno.Controller
         public byte[] SearchPhoto(string idPerson)
         {
             try{
-                byte[] image = commRonda.SearchPhoto(idPerson).Result;
+                byte[] image = commRonda.SearchPhoto(idPerson).GetAwaiter().GetResult();
                 if(image == null)
                     Utils.LogInfo($"Usuário [id: {idPerson}] não possui biometria facial cadastrada.");
                 return image;
