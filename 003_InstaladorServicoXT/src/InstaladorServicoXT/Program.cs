@@ -114,6 +114,7 @@ namespace InstaladorServico
                 if (_iniciarServico)
                 {
                     service.Stop();
+                    service.WaitForStatus(ServiceControllerStatus.Stopped);
                 }
 
                 _temServico = true;
