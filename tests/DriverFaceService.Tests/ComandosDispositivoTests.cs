@@ -138,5 +138,10 @@ public class ComandosDispositivoTests
         var log = Directory.GetFiles(e.Pasta, "*logInfo_Comunicacao.txt", SearchOption.AllDirectories).Single();
         for (int i = 0; i < 50 && !File.ReadAllText(log).Contains("Mensagem recebida da Senior: ABCD"); i++) Thread.Sleep(100);
         Assert.Contains("Mensagem recebida da Senior: ABCD", File.ReadAllText(log));
+        // mensagens sem conteúdo (M02_03, M04_01, M05_01 a M05_06, M05_09, M05_32): descartadas, o serviço segue
+        foreach (var comando in new[] { "02 03", "04 01", "05 01", "05 02", "05 03", "05 04", "05 05", "05 06", "05 09", "05 20" })
+            e.Senior.Digitar($"hex 00000009 0A {comando} 0009");
+        e.Senior.Digitar("alive");
+        e.Senior.Esperar("<- R00_07DriveAlive n=");
     }
 }

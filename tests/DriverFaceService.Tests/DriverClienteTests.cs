@@ -46,21 +46,22 @@ public class DriverClienteTests : IDisposable
         return quadro;
     }
 
-    private byte[] LerQuadro()
+    private byte[] LerQuadro(Socket de = null)
     {
+        de ??= conexao;
         var tamanho = new byte[4];
-        Ler(tamanho);
+        Ler(de, tamanho);
         var quadro = new byte[BitConverter.ToInt32(tamanho.Reverse().ToArray(), 0)];
         tamanho.CopyTo(quadro, 0);
-        Ler(quadro.AsSpan(4));
+        Ler(de, quadro.AsSpan(4));
         return quadro;
     }
 
-    private void Ler(Span<byte> destino)
+    private static void Ler(Socket de, Span<byte> destino)
     {
         while (destino.Length > 0)
         {
-            int lidos = conexao.Receive(destino);
+            int lidos = de.Receive(destino);
             Assert.True(lidos > 0, "o driver fechou a conexão");
             destino = destino[lidos..];
         }
@@ -136,5 +137,86 @@ public class DriverClienteTests : IDisposable
 
         Esperar(tres);
         Assert.Equal(new byte[] { 1, 2, 3 }, numeros.OrderBy(n => n));
+    }
+
+    [Fact]
+    public void ServidorQueFechaAConexaoAvisaEOProximoEnvioReconectaEEntregaDepoisDaAutenticacao()
+    {
+        var desconectado = new TaskCompletionSource<bool>();
+        driver.OnSocketDesconectado += (s, e) => desconectado.TrySetResult(true);
+
+        conexao.Shutdown(SocketShutdown.Both);
+        conexao.Close();
+        Esperar(desconectado);
+        Thread.Sleep(500); // o driver termina de fechar a conexão antiga
+
+        driver.MsgEnvioSenior = new CydeVik.DriverCliente.Envio.M00_00Ack(42);
+        Assert.True(driver.EnviarPacote());
+        using var nova = servidor.AcceptSocket();
+        nova.ReceiveTimeout = 5000;
+        Assert.Equal(new byte[] { 1, 1 }, LerQuadro(nova)[6..8]); // M01_01
+        nova.Send(Quadro(1, 1, 1, 0)); // R01_01 sem propriedades
+        Assert.Equal(new byte[] { 42, 0, 0 }, LerQuadro(nova)[4..7]);
+    }
+
+    [Fact]
+    public void DepoisDeComandoDesconhecidoODriverReconectaEAutentica()
+    {
+        driver.OnDesconectado += (s, e) => { }; // o serviço assina; sem assinante a CydeVik responde com Nack
+        conexao.Send(Quadro(9, 9, 9)); // instrução 9, comando 9: a CydeVik não conhece
+
+        Assert.True(servidor.Server.Poll(5_000_000, SelectMode.SelectRead), "o driver não reconectou");
+        using var nova = servidor.AcceptSocket();
+        nova.ReceiveTimeout = 5000;
+        Assert.Equal(new byte[] { 1, 1 }, LerQuadro(nova)[6..8]); // M01_01
+    }
+
+    [Fact]
+    public void NacksDaRecepcaoEMensagensDaAplicacaoEmParaleloChegamCadaUmaUmaVez()
+    {
+        const int vezes = 3000;
+        var aplicacao = new Thread(() =>
+        {
+            for (int i = 0; i < vezes; i++)
+            {
+                driver.MsgEnvioSenior = new CydeVik.DriverCliente.Envio.R00_07DriveAlive((byte)i);
+                driver.EnviarPacote();
+            }
+        });
+        aplicacao.Start();
+        for (int i = 0; i < vezes; i++) driver.EnviarNack(0, "N", (byte)i);
+        aplicacao.Join();
+
+        var comandos = Enumerable.Range(0, 2 * vezes).Select(_ => LerQuadro()[6]).ToList();
+        Assert.Equal(vezes, comandos.Count(c => c == 7));
+        Assert.Equal(vezes, comandos.Count(c => c == 1));
+    }
+
+    [Fact]
+    public void R02_02TrazOsItensSmartCard()
+    {
+        var retorno = new TaskCompletionSource<RetornoAcesso>();
+        driver.OnRetornoAcessoR02_02 += (s, e) => retorno.TrySetResult(e);
+
+        // retorno, subretorno 1, tipo pessoa, 1 item (código 7, "AB"), mensagem (32), nível, faixa, biometria, revista
+        conexao.Send(Quadro(5, 2, 2, [1, 1, 1, 0, 1, 0, 7, 0, 2, (byte)'A', (byte)'B',
+            .. Encoding.ASCII.GetBytes("Bem-vindo".PadRight(32)), 0, 0, 0, 0]));
+
+        var item = Assert.Single(Esperar(retorno).Resposta.ItensSmart);
+        Assert.Equal(7, item.Identificador);
+        Assert.Equal("AB", item.Campo);
+    }
+
+    [Fact]
+    public void R01_01ComPropriedadeTruncadaTrazSoAsInteiras()
+    {
+        var autenticado = new TaskCompletionSource<AutenticadoSucesso>();
+        driver.OnAutenticadoSucessoR01_01 += (s, e) => autenticado.TrySetResult(e);
+
+        // 2 propriedades: "A"="1" e "B" com valor de 50 bytes de que chegam 3
+        conexao.Send(Quadro(2, 1, 1, [2, 1, (byte)'A', 0, 1, (byte)'1', 1, (byte)'B', 0, 50, 1, 2, 3]));
+
+        var propriedade = Assert.Single(Esperar(autenticado).Propriedades);
+        Assert.Equal("1", propriedade.Valor);
     }
 }

@@ -71,7 +71,7 @@ public class DriverCliente
     private readonly object balancePacoteRecebido = new object();
     private readonly object balanceLock = new object();
     private readonly object balanceLockOut = new object();
-    private MsgEnvioSenior msgEnvioSenior;
+    private readonly ThreadLocal<MsgEnvioSenior> msgEnvioSenior = new ThreadLocal<MsgEnvioSenior>();
     private M01_01Autenticacao autenticacaoSenior;
 
     public TcpClient ClienteSenior
@@ -82,8 +82,8 @@ public class DriverCliente
 
     public MsgEnvioSenior MsgEnvioSenior
     {
-        get { return msgEnvioSenior; }
-        set { msgEnvioSenior = value; }
+        get { return msgEnvioSenior.Value; }
+        set { msgEnvioSenior.Value = value; }
     }
 
     public void AguardandoPacote()
@@ -154,6 +154,8 @@ public class DriverCliente
 
                     AguardandoPacote();
                 }
+                else
+                    finalizarConexao("Método: PacoteRecebido  O servidor encerrou a conexão");
             }
         }
         catch (ObjectDisposedException ex)
@@ -287,7 +289,7 @@ public class DriverCliente
                 Thread.Sleep(1);
                 if (msgRespostaSenior.RespondeMensagemRecebida)
                 {
-                    msgEnvioSenior = new R00_03RecebidaAceita(pacote[4]);
+                    MsgEnvioSenior = new R00_03RecebidaAceita(pacote[4]);
                     EnviarPacote();
                 }
 
@@ -301,7 +303,6 @@ public class DriverCliente
         catch (Exception ex)
         {
             LOGManager.GetInstance().GravaLogException(ex);
-            clienteSenior.Close();
             finalizarConexao(" Método GerarObjetos - Ocorreu um erro ao receber pacotes " + ex.Message);
         }
     }
@@ -315,17 +316,20 @@ public class DriverCliente
         {
             if (!clienteSenior.Client.Connected)
             {
-                pacoteEnviar = msgEnvioSenior.Escrever();
+                // A mensagem fica armazenada e vai depois da autenticação (R01_01); Conectar usa o campo para a M01_01
+                var mensagem = MsgEnvioSenior;
+                pacoteEnviar = mensagem.Escrever();
 
-                if (!Conectar(IPAddress.Parse(servidor).ToString(), porta, driver, certificado))
-                    return false;
+                var conectado = Conectar(IPAddress.Parse(servidor).ToString(), porta, driver, certificado);
+                MsgEnvioSenior = mensagem;
+                return conectado;
             }
 
             // Antes de tudo escreve na stream, pois parametros em buffer podem ser alterados durante o metodo escrever
-            bytesArray = msgEnvioSenior.Escrever();
+            bytesArray = MsgEnvioSenior.Escrever();
 
             // Envia a msg se ela for válida
-            if (msgEnvioSenior.ValidarMensagem(bytesArray))
+            if (MsgEnvioSenior.ValidarMensagem(bytesArray))
             {
                 LOGManager.GetInstance().GravarLogSenior(MsgEnvioSenior.GetType().Name.ToString(), bytesArray);
 
@@ -421,7 +425,7 @@ public class DriverCliente
 
             clienteSenior.Connect(endereco);
             autenticacaoSenior = autentica;
-            msgEnvioSenior = autentica;
+            MsgEnvioSenior = autentica;
 
             EnviarPacote();
 

@@ -19,7 +19,7 @@ namespace CydeVik.Entidades
             }
             catch (Exception)
             {
-
+                throw;
             }
         }
 

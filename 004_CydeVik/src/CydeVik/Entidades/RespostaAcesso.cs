@@ -69,6 +69,7 @@ namespace CydeVik.Entidades
                 byte[] codigo = this.DeslocaArrayBytesNumeros(ref array, 2);
                 short tamanhoCodigo = BitConverter.ToInt16(this.DeslocaArrayBytesNumeros(ref array, 2), 0);
                 byte[] retorno = this.DeslocaArrayBytes(ref array, tamanhoCodigo);
+                this.itensSmart.Add(new ItemSmartCard { Identificador = BitConverter.ToInt16(codigo, 0), Campo = Encoding.Default.GetString(retorno) });
             }
 
             return array;

@@ -94,45 +94,42 @@ namespace CydeVik.DriverCliente.Envio
         {
             MontarPacote(Numero, notificacaoAtual);
 
-            Array.Reverse(Tamanho);
             for (int posicao = 0; posicao < Tamanho.Length; posicao++)
-                yield return Tamanho[posicao];
+                yield return Tamanho[Tamanho.Length - 1 - posicao];
 
             yield return Numero;
             yield return Tipo;
             yield return Codigo;
 
-            Array.Reverse(TamanhoCabecalho);
             for (int posicao = 0; posicao < TamanhoCabecalho.Length; posicao++)
-                yield return TamanhoCabecalho[posicao];
+                yield return TamanhoCabecalho[TamanhoCabecalho.Length - 1 - posicao];
 
-            Array.Reverse(Leitor);
             for (int posicao = 0; posicao < Leitor.Length; posicao++)
-                yield return Leitor[posicao];
+                yield return Leitor[Leitor.Length - 1 - posicao];
 
-            Array.Reverse(dataEvento);
             for (int posicao = 0; posicao < dataEvento.Length; posicao++)
-                yield return dataEvento[posicao];
+                yield return dataEvento[dataEvento.Length - 1 - posicao];
 
-            Array.Reverse(gmt);
             for (int posicao = 0; posicao < gmt.Length; posicao++)
-                yield return gmt[posicao];
+                yield return gmt[gmt.Length - 1 - posicao];
 
             yield return funcao;
             yield return direcao;
             yield return online;
 
-            Array.Reverse(cartao);
             for (int posicao = 0; posicao < cartao.Length; posicao++)
-                yield return cartao[posicao];
+                yield return cartao[cartao.Length - 1 - posicao];
 
             yield return tipoEvento;
             yield return nivel;
             yield return faixaCredito;
             yield return atualizaCartao;
-            yield return VehicleCard;
-            yield return LicencePlate;
-            yield return personID;
+            for (int posicao = VehicleCard.Length - 1; posicao >= 0; posicao--)
+                yield return VehicleCard[posicao];
+            for (int posicao = LicencePlate.Length - 1; posicao >= 0; posicao--)
+                yield return LicencePlate[posicao];
+            for (int posicao = personID.Length - 1; posicao >= 0; posicao--)
+                yield return personID[posicao];
 
             if(rep)
             {

@@ -54,7 +54,7 @@ namespace CydeVik.DriverCliente.Envio
                 pessoa = new byte[23];
 
             if (requisicao.placaVeiculo != null && requisicao.placaVeiculo!="")
-                PlacaVeiculo = System.Text.Encoding.Default.GetBytes(requisicao.placaVeiculo.PadLeft(23, '0'));
+                PlacaVeiculo = System.Text.Encoding.Default.GetBytes(requisicao.placaVeiculo.PadLeft(10, '0'));
             else
                 PlacaVeiculo = new byte[10];
 
@@ -67,35 +67,29 @@ namespace CydeVik.DriverCliente.Envio
         {
             MontarPacote(Numero, requisicaoAtual);
 
-            Array.Reverse(Tamanho);
             for (int posicao = 0; posicao < Tamanho.Length; posicao++)
-                yield return Tamanho[posicao];
+                yield return Tamanho[Tamanho.Length - 1 - posicao];
 
             yield return Numero;
             yield return Tipo;
             yield return Codigo;
 
-            Array.Reverse(TamanhoCabecalho);
             for (int posicao = 0; posicao < TamanhoCabecalho.Length; posicao++)
-                yield return TamanhoCabecalho[posicao];
+                yield return TamanhoCabecalho[TamanhoCabecalho.Length - 1 - posicao];
 
-            Array.Reverse(Leitor);
             for (int posicao = 0; posicao < Leitor.Length; posicao++)
-                yield return Leitor[posicao];
+                yield return Leitor[Leitor.Length - 1 - posicao];
 
-            Array.Reverse(data);
             for (int posicao = 0; posicao < data.Length; posicao++)
-                yield return data[posicao];
+                yield return data[data.Length - 1 - posicao];
 
-            Array.Reverse(gmt);
             for (int posicao = 0; posicao < gmt.Length; posicao++)
-                yield return gmt[posicao];
+                yield return gmt[gmt.Length - 1 - posicao];
 
             yield return feriado;
 
-            Array.Reverse(cartao);
             for (int posicao = 0; posicao < cartao.Length; posicao++)
-                yield return cartao[posicao];
+                yield return cartao[cartao.Length - 1 - posicao];
 
             for (int posicao = 0; posicao < pessoa.Length; posicao++)
                 yield return pessoa[posicao];

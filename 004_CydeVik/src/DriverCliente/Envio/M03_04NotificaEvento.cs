@@ -66,30 +66,25 @@ namespace CydeVik.DriverCliente.Envio
         public override IEnumerator GetEnumerator()
         {
             MontarPacote(Numero, eventoAtual);
-            Array.Reverse(Tamanho);
 
             for (int posicao = 0; posicao < Tamanho.Length; posicao++)
-                yield return Tamanho[posicao];
+                yield return Tamanho[Tamanho.Length - 1 - posicao];
 
             yield return Numero;
             yield return Tipo;
             yield return Codigo;
 
-            Array.Reverse(TamanhoCabecalho);
             for (int posicao = 0; posicao < TamanhoCabecalho.Length; posicao++)
-                yield return TamanhoCabecalho[posicao];
+                yield return TamanhoCabecalho[TamanhoCabecalho.Length - 1 - posicao];
 
-            Array.Reverse(dispositivo);
             for (int posicao = 0; posicao < dispositivo.Length; posicao++)
-                yield return dispositivo[posicao];
+                yield return dispositivo[dispositivo.Length - 1 - posicao];
 
-            Array.Reverse(data);
             for (int posicao = 0; posicao < data.Length; posicao++)
-                yield return data[posicao];
+                yield return data[data.Length - 1 - posicao];
 
-            Array.Reverse(gmt);
             for (int posicao = 0; posicao < gmt.Length; posicao++)
-                yield return gmt[posicao];
+                yield return gmt[gmt.Length - 1 - posicao];
 
             yield return online;
             yield return tipoEvento;

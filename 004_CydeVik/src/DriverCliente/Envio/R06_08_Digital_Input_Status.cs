@@ -46,19 +46,15 @@ namespace CydeVik.DriverCliente.Envio
 
         public override IEnumerator GetEnumerator()
         {
-            Array.Reverse(Tamanho);
-
             for (int contador = 0; contador < Tamanho.Length; contador++)
-                yield return Tamanho[contador];
+                yield return Tamanho[Tamanho.Length - 1 - contador];
 
             yield return Numero;
             yield return Tipo;
             yield return Codigo;
 
-            Array.Reverse(TamanhoCabecalho);
-
             for (int contador = 0; contador < TamanhoCabecalho.Length; contador++)
-                yield return TamanhoCabecalho[contador];
+                yield return TamanhoCabecalho[TamanhoCabecalho.Length - 1 - contador];
 
             yield return quantidadeStatus;
 

@@ -16,8 +16,8 @@ namespace CydeVik.DriverCliente.Envio
             this.quantidadeEventosAcesso = BitConverter.GetBytes(quantidadeEventosAcesso);
             this.quantidadeEventosAlarme = BitConverter.GetBytes(quantidadeEventosAlarme);
             Numero = numero;
-            Tipo = 0;
-            Codigo = 0;
+            Tipo = 6;
+            Codigo = 9;
             TamanhoCabecalho = BitConverter.GetBytes(Convert.ToUInt16(9));
             tamanhoPacote = Convert.ToUInt32(9 + this.dispositivo.Length + this.quantidadeEventosAcesso.Length + this.quantidadeEventosAlarme.Length);
             Tamanho = BitConverter.GetBytes(tamanhoPacote);
@@ -25,31 +25,25 @@ namespace CydeVik.DriverCliente.Envio
 
         public override IEnumerator GetEnumerator()
         {
-            Array.Reverse(Tamanho);
-
             for (int contador = 0; contador < Tamanho.Length; contador++)
-                yield return Tamanho[contador];
+                yield return Tamanho[Tamanho.Length - 1 - contador];
 
             yield return Numero;
             yield return Tipo;
             yield return Codigo;
 
-            Array.Reverse(TamanhoCabecalho);
 
             for (int contador = 0; contador < TamanhoCabecalho.Length; contador++)
-                yield return TamanhoCabecalho[contador];
+                yield return TamanhoCabecalho[TamanhoCabecalho.Length - 1 - contador];
 
-            Array.Reverse(dispositivo);
             for (int contador = 0; contador < dispositivo.Length; contador++)
-                yield return dispositivo[contador];
+                yield return dispositivo[dispositivo.Length - 1 - contador];
 
-            Array.Reverse(quantidadeEventosAcesso);
             for (int contador = 0; contador < quantidadeEventosAcesso.Length; contador++)
-                yield return quantidadeEventosAcesso[contador];
+                yield return quantidadeEventosAcesso[quantidadeEventosAcesso.Length - 1 - contador];
 
-            Array.Reverse(quantidadeEventosAlarme);
             for (int contador = 0; contador < quantidadeEventosAlarme.Length; contador++)
-                yield return quantidadeEventosAlarme[contador];
+                yield return quantidadeEventosAlarme[quantidadeEventosAlarme.Length - 1 - contador];
         }
 
         public override byte[] Escrever()

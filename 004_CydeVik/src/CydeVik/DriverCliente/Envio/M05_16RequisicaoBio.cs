@@ -57,15 +57,13 @@ namespace CydeVik.DriverCliente.Envio
 
         public override IEnumerator GetEnumerator()
         {
-            //inverte a ordem do array de bytes para big endian
-            Array.Reverse(Tamanho);
-
+            //envia os bytes do array na ordem inversa (big endian)
             int posicao = 0;
             //envia os bytes para a stream da leitora.
             //nesse caso envia 4 bytes.
             while (posicao < Tamanho.Length)
             {
-                yield return Tamanho[posicao];
+                yield return Tamanho[Tamanho.Length - 1 - posicao];
                 posicao++;
             }
 
@@ -74,14 +72,12 @@ namespace CydeVik.DriverCliente.Envio
             yield return Tipo;
             yield return Codigo;
 
-            //inverte a ordem do array de bytes para big endian
-            Array.Reverse(TamanhoCabecalho);
-
+            //envia os bytes do array na ordem inversa (big endian)
             posicao = 0;
             //envia os bytes para a stream da leitora.
             while (posicao < TamanhoCabecalho.Length)
             {
-                yield return TamanhoCabecalho[posicao];
+                yield return TamanhoCabecalho[TamanhoCabecalho.Length - 1 - posicao];
                 posicao++;
             }
 
@@ -95,12 +91,11 @@ namespace CydeVik.DriverCliente.Envio
             yield return tecnologia;
 
 
-            Array.Reverse(data);
 
             posicao = 0;
             while (posicao < data.Length)
             {
-                yield return data[posicao];
+                yield return data[data.Length - 1 - posicao];
                 posicao++;
             }
 

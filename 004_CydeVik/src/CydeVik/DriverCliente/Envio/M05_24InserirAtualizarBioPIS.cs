@@ -66,15 +66,13 @@ namespace CydeVik.DriverCliente.Envio
 
         public override IEnumerator GetEnumerator()
         {
-            //inverte a ordem do array de bytes para big endian
-            Array.Reverse(Tamanho);
-
+            //envia os bytes do array na ordem inversa (big endian)
             int posicao = 0;
             //envia os bytes para a stream da leitora.
             //nesse caso envia 4 bytes.
             while (posicao < Tamanho.Length)
             {
-                yield return Tamanho[posicao];
+                yield return Tamanho[Tamanho.Length - 1 - posicao];
                 posicao++;
             }
 
@@ -82,14 +80,12 @@ namespace CydeVik.DriverCliente.Envio
             yield return Tipo;
             yield return Codigo;
 
-            //inverte a ordem do array de bytes para big endian
-            Array.Reverse(TamanhoCabecalho);
-
+            //envia os bytes do array na ordem inversa (big endian)
             posicao = 0;
             //envia os bytes para a stream da leitora.
             while (posicao < TamanhoCabecalho.Length)
             {
-                yield return TamanhoCabecalho[posicao];
+                yield return TamanhoCabecalho[TamanhoCabecalho.Length - 1 - posicao];
                 posicao++;
             }
 
@@ -109,11 +105,10 @@ namespace CydeVik.DriverCliente.Envio
             while (posicao < templates.Count)
             {
 
-                Array.Reverse(templates[posicao].Tamanhotemplate);
                 int posicaoK = 0;
                 while (posicaoK < templates[posicao].Tamanhotemplate.Length)
                 {
-                    yield return templates[posicao].Tamanhotemplate[posicaoK];
+                    yield return templates[posicao].Tamanhotemplate[templates[posicao].Tamanhotemplate.Length - 1 - posicaoK];
                     posicaoK++;
                 }
 

@@ -16,11 +16,10 @@ namespace CydeVik.DriverCliente.Envio
 
         public override IEnumerator GetEnumerator()
         {
-            Array.Reverse(Tamanho);
             int posicao = 0;
             while (posicao < Tamanho.Length)
             {
-                yield return Tamanho[posicao];
+                yield return Tamanho[Tamanho.Length - 1 - posicao];
                 posicao++;
             }
 
@@ -28,11 +27,10 @@ namespace CydeVik.DriverCliente.Envio
             yield return Tipo;
             yield return Codigo;
 
-            Array.Reverse(TamanhoCabecalho);
             posicao = 0;
             while (posicao < TamanhoCabecalho.Length)
             {
-                yield return TamanhoCabecalho[posicao];
+                yield return TamanhoCabecalho[TamanhoCabecalho.Length - 1 - posicao];
                 posicao++;
             }
         }

@@ -30,15 +30,13 @@ namespace CydeVik.DriverCliente.Envio
 
         public override IEnumerator GetEnumerator()
         {
-            //inverte a ordem do array de bytes para big endian
-            Array.Reverse(Tamanho);
-
+            //envia os bytes do array na ordem inversa (big endian)
             int posicao = 0;
             //envia os bytes para a stream da leitora.
             //nesse caso envia 4 bytes.
             while (posicao < Tamanho.Length)
             {
-                yield return Tamanho[posicao];
+                yield return Tamanho[Tamanho.Length - 1 - posicao];
                 posicao++;
             }
 
@@ -48,67 +46,55 @@ namespace CydeVik.DriverCliente.Envio
             yield return Tipo;
             yield return Codigo;
 
-            //inverte a ordem do array de bytes para big endian
-            Array.Reverse(TamanhoCabecalho);
-
+            //envia os bytes do array na ordem inversa (big endian)
             posicao = 0;
             //envia os bytes para a stream da leitora.
             while (posicao < TamanhoCabecalho.Length)
             {
-                yield return TamanhoCabecalho[posicao];
+                yield return TamanhoCabecalho[TamanhoCabecalho.Length - 1 - posicao];
                 posicao++;
             }
 
-            //inverte a ordem do array de bytes para big endian
-            Array.Reverse(dispositivo);
-
+            //envia os bytes do array na ordem inversa (big endian)
             posicao = 0;
             //envia os bytes para a stream da leitora.
             while (posicao < dispositivo.Length)
             {
-                yield return dispositivo[posicao];
+                yield return dispositivo[dispositivo.Length - 1 - posicao];
                 posicao++;
             }
-            //inverte a ordem do array de bytes para big endian
-            Array.Reverse(qtdregistro);
-
+            //envia os bytes do array na ordem inversa (big endian)
             posicao = 0;
             //envia os bytes para a stream da leitora.
             while (posicao < qtdregistro.Length)
             {
-                yield return qtdregistro[posicao];
+                yield return qtdregistro[qtdregistro.Length - 1 - posicao];
                 posicao++;
             }
-            //inverte a ordem do array de bytes para big endian
-            Array.Reverse(qtdBytesUsados);
-
+            //envia os bytes do array na ordem inversa (big endian)
             posicao = 0;
             //envia os bytes para a stream da leitora.
             while (posicao < qtdBytesUsados.Length)
             {
-                yield return qtdBytesUsados[posicao];
+                yield return qtdBytesUsados[qtdBytesUsados.Length - 1 - posicao];
                 posicao++;
             }
 
-            //inverte a ordem do array de bytes para big endian
-            Array.Reverse(qtdBytesLivres);
-
+            //envia os bytes do array na ordem inversa (big endian)
             posicao = 0;
             //envia os bytes para a stream da leitora.
             while (posicao < qtdBytesLivres.Length)
             {
-                yield return qtdBytesLivres[posicao];
+                yield return qtdBytesLivres[qtdBytesLivres.Length - 1 - posicao];
                 posicao++;
             }
 
-            //inverte a ordem do array de bytes para big endian
-            Array.Reverse(atualizado);
-
+            //envia os bytes do array na ordem inversa (big endian)
             posicao = 0;
             //envia os bytes para a stream da leitora.
             while (posicao < atualizado.Length)
             {
-                yield return atualizado[posicao];
+                yield return atualizado[atualizado.Length - 1 - posicao];
                 posicao++;
             }
 

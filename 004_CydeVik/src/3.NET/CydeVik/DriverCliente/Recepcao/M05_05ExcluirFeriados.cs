@@ -49,7 +49,6 @@ namespace CydeVik.DriverCliente.Recepcao
             catch (Exception e)
             {
                 LOGManager.GetInstance().GravaLogException(new Exception("M05_05ExcluirFeriados -> " + e.Message));
-                throw e;
             }
         }
     }

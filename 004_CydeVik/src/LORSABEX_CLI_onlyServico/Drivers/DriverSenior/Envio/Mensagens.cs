@@ -26,17 +26,15 @@ namespace CydeVik.DriverCliente.Envio
         public override IEnumerator GetEnumerator()
         {
             MontarPacote(this.Numero);
-            Array.Reverse(Tamanho);
             for (int i = 0; i < this.Tamanho.Length; i++)
-                yield return this.Tamanho[i];
+                yield return this.Tamanho[this.Tamanho.Length - 1 - i];
 
             yield return this.Numero;
             yield return this.Tipo;
             yield return this.Codigo;
 
-            Array.Reverse(TamanhoCabecalho);
             for (int i = 0; i < this.TamanhoCabecalho.Length; i++)
-                yield return this.TamanhoCabecalho[i];
+                yield return this.TamanhoCabecalho[this.TamanhoCabecalho.Length - 1 - i];
         }
 
         public override byte[] Escrever()
@@ -109,20 +107,17 @@ namespace CydeVik.DriverCliente.Envio
         public override IEnumerator GetEnumerator()
         {
             MontarPacote(this.Retorno, this.Numero, this.strDescricao);
-            Array.Reverse(Tamanho);
             for (int i = 0; i < this.Tamanho.Length; i++)
-                yield return this.Tamanho[i];
+                yield return this.Tamanho[this.Tamanho.Length - 1 - i];
             yield return this.Numero;
             yield return this.Tipo;
             yield return this.Codigo;
 
-            Array.Reverse(TamanhoCabecalho);
             for (int i = 0; i < this.TamanhoCabecalho.Length; i++)
-                yield return this.TamanhoCabecalho[i];
+                yield return this.TamanhoCabecalho[this.TamanhoCabecalho.Length - 1 - i];
 
-            Array.Reverse(TamanhoDescricao);
             for (int i = 0; i < this.TamanhoDescricao.Length; i++)
-                yield return this.TamanhoDescricao[i];
+                yield return this.TamanhoDescricao[this.TamanhoDescricao.Length - 1 - i];
 
             for (int i = 0; i < this.Descricao.Length; i++)
                 yield return this.Descricao[i];
@@ -206,22 +201,19 @@ namespace CydeVik.DriverCliente.Envio
 
         public override IEnumerator GetEnumerator()
         {
-            Array.Reverse(this.Tamanho);
             for (int i = 0; i < this.Tamanho.Length; i++)
-                yield return this.Tamanho[i];
+                yield return this.Tamanho[this.Tamanho.Length - 1 - i];
 
             yield return this.Numero;
             yield return this.Protocolo;
             yield return this.Tipo;
             yield return this.Codigo;
 
-            Array.Reverse(this.TamanhoCabecalho);
             for (int i = 0; i < this.TamanhoCabecalho.Length; i++)
-                yield return this.TamanhoCabecalho[i];
+                yield return this.TamanhoCabecalho[this.TamanhoCabecalho.Length - 1 - i];
 
-            Array.Reverse(this.Driver);
             for (int i = 0; i < this.Driver.Length; i++)
-                yield return this.Driver[i];
+                yield return this.Driver[this.Driver.Length - 1 - i];
 
             for (int i = 0; i < this.Certificado.Length; i++)
                 yield return this.Certificado[i];
@@ -291,22 +283,19 @@ namespace CydeVik.DriverCliente.Envio
 
         public override IEnumerator GetEnumerator()
         {
-            Array.Reverse(this.Tamanho);
             for (int i = 0; i < this.Tamanho.Length; i++)
-                yield return this.Tamanho[i];
+                yield return this.Tamanho[this.Tamanho.Length - 1 - i];
 
             yield return this.Numero;
             yield return this.Tipo;
             yield return this.Codigo;
 
 
-            Array.Reverse(TamanhoCabecalho);
             for (int i = 0; i < this.TamanhoCabecalho.Length; i++)
-                yield return this.TamanhoCabecalho[i];
+                yield return this.TamanhoCabecalho[this.TamanhoCabecalho.Length - 1 - i];
 
-            Array.Reverse(this.data);
             for (int i = 0; i < this.data.Length; i++)
-                yield return this.data[i];
+                yield return this.data[this.data.Length - 1 - i];
         }
 
         public override byte[] Escrever()

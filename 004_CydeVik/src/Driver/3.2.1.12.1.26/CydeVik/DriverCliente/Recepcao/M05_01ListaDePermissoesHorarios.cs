@@ -64,7 +64,6 @@ namespace CydeVik.DriverCliente.Recepcao
             catch (Exception e)
             {
                 LOGManager.GetInstance().GravaLogException(new Exception("M05_01ListaDePermissoesHorarios -> " + e.Message));
-                throw e;
             }
         }
     }

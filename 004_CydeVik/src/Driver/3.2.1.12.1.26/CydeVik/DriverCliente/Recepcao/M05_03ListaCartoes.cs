@@ -70,7 +70,6 @@ namespace CydeVik.DriverCliente.Recepcao
             catch (Exception e)
             {
                 LOGManager.GetInstance().GravaLogException(new Exception("M05_03ListaCartoes (Rede perdendo pacotes de dados) -> " + e.Message));
-                throw e;
             }
         }
     }

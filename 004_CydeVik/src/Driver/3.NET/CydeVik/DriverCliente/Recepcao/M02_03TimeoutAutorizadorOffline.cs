@@ -43,7 +43,6 @@ namespace CydeVik.DriverCliente.Recepcao
             catch (Exception e)
             {
                 LOGManager.GetInstance().GravaLogException(new Exception("M02_03TimeoutAutorizador -> Os dados Recebidos não estão integros " + e.Message));
-                throw e;
             }
 
         }

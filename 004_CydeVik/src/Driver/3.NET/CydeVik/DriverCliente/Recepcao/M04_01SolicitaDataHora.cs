@@ -50,7 +50,6 @@ namespace CydeVik.DriverCliente.Recepcao
             catch (Exception e)
             {
                 LOGManager.GetInstance().GravaLogException(new Exception("M04_01SolicitaDataHora -> " +e.Message));
-                throw e;
             }
         }
     }

@@ -40,7 +40,6 @@ namespace CydeVik.DriverCliente.Recepcao
             catch (Exception e)
             {
                 LOGManager.GetInstance().GravaLogException(new Exception("M04_06DriveAlive -> " + e.Message));
-                throw e;
             }
         }
     }

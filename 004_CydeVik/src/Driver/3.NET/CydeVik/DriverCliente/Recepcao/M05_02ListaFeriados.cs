@@ -62,7 +62,6 @@ namespace CydeVik.DriverCliente.Recepcao
             catch (Exception e)
             {
                 LOGManager.GetInstance().GravaLogException(new Exception("M05_02ListaFeriados -> " + e.Message));
-                throw e;
             }
         }
 

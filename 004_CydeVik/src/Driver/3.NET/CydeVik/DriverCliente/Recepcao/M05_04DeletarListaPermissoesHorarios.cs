@@ -52,7 +52,6 @@ namespace CydeVik.DriverCliente.Recepcao
             catch (Exception e)
             {
                 LOGManager.GetInstance().GravaLogException(new Exception("M05_04DeletarListaPermissoesHorarios -> " + e.Message));
-                throw e;
             }
         }
     }

@@ -58,7 +58,6 @@ namespace CydeVik.DriverCliente.Recepcao
             catch (Exception e)
             {
                 LOGManager.GetInstance().GravaLogException(new Exception("M05_06DeteteCartoes -> " + e.Message));
-                throw e;
             }
         }
     }

@@ -47,7 +47,6 @@ namespace CydeVik.DriverCliente.Recepcao
             catch (Exception e)
             {
                 LOGManager.GetInstance().GravaLogException(new Exception("M05_09StatusListaCartao -> " + e.Message));
-                throw e;
             }
         }
     }

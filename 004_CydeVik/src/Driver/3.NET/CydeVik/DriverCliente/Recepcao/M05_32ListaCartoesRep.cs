@@ -88,7 +88,6 @@ namespace CydeVik.DriverCliente.Recepcao
             catch (Exception e)
             {
                 LOGManager.GetInstance().GravaLogException(new Exception("M05_32ListaCartoesRep -> " + e.Message));
-                throw e;
             }
         }
     }
