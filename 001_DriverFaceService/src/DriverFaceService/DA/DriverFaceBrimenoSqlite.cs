@@ -345,7 +345,8 @@ namespace DriverFaceService.DA
             try
             {
                 var leitores = new List<LeitorFacial>();
-                using (DbDataReader reader = ExecuteReader("SELECT * FROM LeitorFacial"))
+                using (DbDataReader reader = ExecuteReader("SELECT * FROM LeitorFacial WHERE @IdLeitorFacial < 0 OR IdLeitorFacial = @IdLeitorFacial",
+                    new List<DbParameter> { new SQLiteParameter("@IdLeitorFacial", idLeitorFacial) }))
                 {
                     while (reader.Read())
                     {
