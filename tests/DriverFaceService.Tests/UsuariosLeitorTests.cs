@@ -57,6 +57,15 @@ public class UsuariosLeitorTests
     }
 
     [Fact]
+    public void FotoFormatadaParaOLeitorSegueAQualidadePedida()
+    {
+        var foto = File.ReadAllBytes(Execucao.Raiz + "stubs/SeniorStandIn/fotos/1.jpg");
+        var baixa = Convert.FromBase64String(DriverFaceService.Servico.Utils.FormatarImagemPadraoLeitor(foto, 800, 800, 10L, true));
+        var alta = Convert.FromBase64String(DriverFaceService.Servico.Utils.FormatarImagemPadraoLeitor(foto, 800, 800, 95L, true));
+        Assert.True(baixa.Length < alta.Length, $"qualidade 10: {baixa.Length} bytes, 95: {alta.Length} bytes");
+    }
+
+    [Fact]
     public void SincronizacaoEAtualizacaoDeFotoReenviamAPessoaGuardadaEContamAsNaoGuardadas()
     {
         using var e = new Execucao();

@@ -277,8 +277,8 @@ namespace DriverFaceService.Servico
 
             using (var stream = new MemoryStream(byteArray))
             {
-                Image originalImage = Image.FromStream(stream);
-                return ImageToBase64(CompactarImagem(originalImage, largura, altura, qualidade, manterProporcao), ImageFormat.Jpeg);
+                using Image originalImage = Image.FromStream(stream);
+                return Convert.ToBase64String(CompactarImagem(originalImage, largura, altura, qualidade, manterProporcao));
             }
         }
 
@@ -300,7 +300,7 @@ namespace DriverFaceService.Servico
             }
         }
 
-        private static Image CompactarImagem(Image imagemOriginal, int largura, int altura, long qualidade, bool manterProporcao)
+        private static byte[] CompactarImagem(Image imagemOriginal, int largura, int altura, long qualidade, bool manterProporcao)
         {
             int novaLargura, novaAltura;
 
@@ -324,7 +324,7 @@ namespace DriverFaceService.Servico
             }
 
             // Cria uma nova imagem com as dimensões fornecidas
-            Bitmap novaImagem = new Bitmap(novaLargura, novaAltura);
+            using Bitmap novaImagem = new Bitmap(novaLargura, novaAltura);
             using (Graphics graphics = Graphics.FromImage(novaImagem))
             {
                 // Define a qualidade da interpolação
@@ -349,7 +349,7 @@ namespace DriverFaceService.Servico
                 {
                     novaImagem.Save(ms, jpegCodec, encoderParameters);
                 }
-                return new Bitmap(novaImagem);
+                return ms.ToArray();
             }
 
         }
