@@ -41,9 +41,9 @@ public sealed class Execucao : IDisposable
         EsperarPorta(PortaLeitor);
     }
 
-    public void ConectarLeitor(string serial = "LEITOR01")
+    public void ConectarLeitor(string serial = "LEITOR01", int maximoUsuarios = 1000)
     {
-        Leitor = new Processo(Saida("stubs/LeitorFacialStandIn", "LeitorFacialStandIn"), serial + " " + PortaLeitor);
+        Leitor = new Processo(Saida("stubs/LeitorFacialStandIn", "LeitorFacialStandIn"), serial + " " + PortaLeitor + " " + maximoUsuarios);
         Leitor.Esperar("Conectado ao driver");
         Senior.Esperar(@"<- M03_04NotificaEvento .*tipoEvento=2");
     }

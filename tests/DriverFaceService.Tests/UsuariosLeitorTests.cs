@@ -57,6 +57,19 @@ public class UsuariosLeitorTests
     }
 
     [Fact]
+    public void LeitorCheioDescartaOsEnviosDaFilaEOsRetomaDaBaseQuandoUmUsuarioSai()
+    {
+        using var e = new Execucao();
+        e.ConectarLeitor(maximoUsuarios: 1);
+        e.Senior.Digitar("cartoes 1 1 1001 1002");
+        e.Leitor.Esperar(@"-> \{""ret"":""setuserinfo"",""result"":true,""enrollid"":1001");
+        e.Leitor.Esperar(@"-> \{""ret"":""getdevcap"",""result"":true,""useduser"":1,""usersize"":1");
+        e.Senior.Digitar("excluicartoes 1 1001");
+        e.Leitor.Esperar(@"-> \{""ret"":""deleteuser"",""result"":true,""enrollid"":1001");
+        e.Leitor.Esperar(@"-> \{""ret"":""setuserinfo"",""result"":true,""enrollid"":1002");
+    }
+
+    [Fact]
     public void FotoFormatadaParaOLeitorSegueAQualidadePedida()
     {
         var foto = File.ReadAllBytes(Execucao.Raiz + "stubs/SeniorStandIn/fotos/1.jpg");

@@ -597,7 +597,7 @@ namespace DriverFaceService.Servico.Online
                     var lstComandos = leitor.lstComandosCadastro.FindAll(a => a is DriverFaceService.Facial.Comando.EnviarUsuario);
                     if (lstComandos.Count > 0)
                     {
-                        lstComandos.Clear();
+                        leitor.lstComandosCadastro.RemoveAll(a => a is DriverFaceService.Facial.Comando.EnviarUsuario);
                     }
                 }
             }
