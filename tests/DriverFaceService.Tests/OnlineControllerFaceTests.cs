@@ -156,6 +156,22 @@ namespace DriverFaceService.Tests
         }
 
         [Fact]
+        public void PortaDosLeitoresOcupadaERegistradaEAbertaQuandoLiberada()
+        {
+            using var e = new Execucao(iniciarServico: false);
+            var ocupante = new TcpListener(IPAddress.Any, e.PortaLeitor);
+            ocupante.Start();
+            e.IniciarServico();
+            string log = null;
+            for (int i = 0; i < 100 && log == null; i++, Thread.Sleep(100))
+                log = Directory.GetFiles(e.Pasta, "*logErro_Geral.txt").FirstOrDefault(a => File.ReadAllText(a).Contains("não foi iniciada"));
+            ocupante.Stop();
+            Assert.NotNull(log);
+            Assert.Contains($"porque a porta de comunicação {e.PortaLeitor}não foi iniciada", File.ReadAllText(log));
+            e.ConectarLeitor();
+        }
+
+        [Fact]
         public void MainSemRegistroLegivelRegistraOErroETermina()
         {
             var anterior = Environment.GetEnvironmentVariable("REGISTRO_BRIMENO");

@@ -296,7 +296,7 @@ namespace DriverFaceService.Servico.Online
                 svRet.OnNotificarReceberFoto += OnReceberUsuarioFoto;
                 svRet.OnNotificarErro += SvRet_OnNotificarErro;
 
-                wssv = new WebSocketServer(ConfiguracoesGerais.PortaLeitorFacial);
+                wssv = new WebSocketServer(porta);
                 wssv.AddWebSocketService("/pub/chat", () => new Facial.WebSocket.Mensagem(svRet, aceitaConexao));
                 wssv.Stop();
                 Thread.Sleep(30);
@@ -306,7 +306,7 @@ namespace DriverFaceService.Servico.Online
             }
             catch
             {
-                return true;
+                return false;
             }
         }
 
