@@ -57,6 +57,28 @@ public class UsuariosLeitorTests
     }
 
     [Fact]
+    public void LeitorCheioDescartaOsEnviosDaFilaEOsRetomaDaBaseQuandoUmUsuarioSai()
+    {
+        using var e = new Execucao();
+        e.ConectarLeitor(maximoUsuarios: 1);
+        e.Senior.Digitar("cartoes 1 1 1001 1002");
+        e.Leitor.Esperar(@"-> \{""ret"":""setuserinfo"",""result"":true,""enrollid"":1001");
+        e.Leitor.Esperar(@"-> \{""ret"":""getdevcap"",""result"":true,""useduser"":1,""usersize"":1");
+        e.Senior.Digitar("excluicartoes 1 1001");
+        e.Leitor.Esperar(@"-> \{""ret"":""deleteuser"",""result"":true,""enrollid"":1001");
+        e.Leitor.Esperar(@"-> \{""ret"":""setuserinfo"",""result"":true,""enrollid"":1002");
+    }
+
+    [Fact]
+    public void FotoFormatadaParaOLeitorSegueAQualidadePedida()
+    {
+        var foto = File.ReadAllBytes(Execucao.Raiz + "stubs/SeniorStandIn/fotos/1.jpg");
+        var baixa = Convert.FromBase64String(DriverFaceService.Servico.Utils.FormatarImagemPadraoLeitor(foto, 800, 800, 10L, true));
+        var alta = Convert.FromBase64String(DriverFaceService.Servico.Utils.FormatarImagemPadraoLeitor(foto, 800, 800, 95L, true));
+        Assert.True(baixa.Length < alta.Length, $"qualidade 10: {baixa.Length} bytes, 95: {alta.Length} bytes");
+    }
+
+    [Fact]
     public void SincronizacaoEAtualizacaoDeFotoReenviamAPessoaGuardadaEContamAsNaoGuardadas()
     {
         using var e = new Execucao();
