@@ -68,7 +68,7 @@ public sealed class Execucao : IDisposable
         return porta;
     }
 
-    private static void EsperarPorta(int porta)
+    public static void EsperarPorta(int porta)
     {
         var limite = DateTime.Now.AddSeconds(30);
         while (true)

@@ -168,6 +168,7 @@ namespace DriverFaceService.Tests
             ocupante.Stop();
             Assert.NotNull(log);
             Assert.Contains($"porque a porta de comunicação {e.PortaLeitor}não foi iniciada", File.ReadAllText(log));
+            Execucao.EsperarPorta(e.PortaLeitor); // o serviço tenta de novo a cada 15 s
             e.ConectarLeitor();
         }
 
