@@ -124,12 +124,12 @@ namespace CydeVik.DriverCliente.Envio
             yield return nivel;
             yield return faixaCredito;
             yield return atualizaCartao;
-            for (int posicao = VehicleCard.Length - 1; posicao >= 0; posicao--)
-                yield return VehicleCard[posicao];
-            for (int posicao = LicencePlate.Length - 1; posicao >= 0; posicao--)
-                yield return LicencePlate[posicao];
-            for (int posicao = personID.Length - 1; posicao >= 0; posicao--)
-                yield return personID[posicao];
+            for (int posicao = 0; posicao < VehicleCard.Length; posicao++)
+                yield return VehicleCard[VehicleCard.Length - 1 - posicao];
+            for (int posicao = 0; posicao < LicencePlate.Length; posicao++)
+                yield return LicencePlate[LicencePlate.Length - 1 - posicao];
+            for (int posicao = 0; posicao < personID.Length; posicao++)
+                yield return personID[personID.Length - 1 - posicao];
 
             if(rep)
             {
