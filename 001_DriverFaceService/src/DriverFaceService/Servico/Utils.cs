@@ -282,24 +282,6 @@ namespace DriverFaceService.Servico
             }
         }
 
-        private static string ImageToBase64(Image image, System.Drawing.Imaging.ImageFormat format)
-        {
-            if (image is null)
-            {
-                return null;
-            }
-            using (MemoryStream ms = new MemoryStream())
-            {
-                // Convert Image to byte[]
-                image.Save(ms, format);
-                byte[] imageBytes = ms.ToArray();
-
-                // Convert byte[] to Base64 String
-                string base64String = Convert.ToBase64String(imageBytes);
-                return base64String;
-            }
-        }
-
         private static byte[] CompactarImagem(Image imagemOriginal, int largura, int altura, long qualidade, bool manterProporcao)
         {
             int novaLargura, novaAltura;
