@@ -21,7 +21,7 @@ namespace InstaladorServico
                 return;
             }
 
-            bool bInstalar = (args[0] == "install") ? true : false;
+            bool bInstalar = args[0] == "install";
 
             if (args.Count() > 1 && args[1] != null && args[1] != "")
             {
