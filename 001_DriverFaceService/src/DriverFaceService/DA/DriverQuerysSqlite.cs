@@ -57,7 +57,7 @@ namespace DriverFaceService.DA
                 using (DbDataReader reader = ExecuteReader($"SELECT personId FROM PessoaLeitorFacial WHERE rowid = {face.IdFaceBase}"))
                 {
                     var pessoa = new PersonRonda { idtPes = reader.Read() ? reader["personId"].ToString() : "", cartao = face.Cartao, name = face.Nome };
-                    if (!sistema.InserirComando(leitor, pessoa, 1, false))
+                    if (!sistema.InserirComando(leitor, pessoa, (int)Servico.Utils.TipoComandos.Inserir, false))
                         return false;
                 }
             }

@@ -129,13 +129,13 @@ namespace DriverFaceService.Servico.Online
             {
                 switch (dado.IdTipoComando)
                 {
-                    case 1: //ENVIAR                        
+                    case (int)Utils.TipoComandos.Inserir:
                         comando = GerarComandoEnvio(dado);
                         break;
-                    case 2: //EXCLUIR                        
+                    case (int)Utils.TipoComandos.Excluir:
                         comando = GerarComandoExclusao(dado);
                         break;
-                    case 8: //EXCLUIR TODOS                        
+                    case (int)Utils.TipoComandos.ExcluirTodos:
                         comando = GerarComandoExclusaoTodos(dado);
                         break;
                 }
@@ -214,16 +214,16 @@ namespace DriverFaceService.Servico.Online
                 {
                     switch (dado.IdTipoComando)
                     {
-                        case 1: //ENVIAR
+                        case (int)Utils.TipoComandos.Inserir:
                             comando = gerarComandoEnvio(dado);
                             break;
-                        case 2: //EXCLUIR
+                        case (int)Utils.TipoComandos.Excluir:
                             comando = gerarComandoExclusao(dado);
                             break;
-                        case 8: //EXCLUIR TODOS
+                        case (int)Utils.TipoComandos.ExcluirTodos:
                             comando = gerarComandoExclusaoTodos(dado);
                             break;
-                        case 9: //ENVIAR APENAS O CARTÃO
+                        case (int)Utils.TipoComandos.InserirCartao:
                             comando = gerarComandoEnvioCartao(dado);
                             break;
                     }

@@ -1446,7 +1446,7 @@ namespace DriverFaceService.Servico.Online
                     if (cartao.NumeroCartao != null && cartao.NumeroCartao.Length > 0)
                     {
                         var saida26 = SaidaWiegand26(leitorFacial);
-                        if (new DriverFaceBrimenoSqlite().InserirComando(leitorFacial, preparePersonRonda(cartao), 1, saida26))
+                        if (new DriverFaceBrimenoSqlite().InserirComando(leitorFacial, preparePersonRonda(cartao), (int)Utils.TipoComandos.Inserir, saida26))
                         {
                             Utils.Logs($"Usuário registrado com sucesso > [id: {cartao.PersonId} - cartão: {cartao.NumeroCartao}] - '{cartao.Nome}'", leitorFacial.NumeroSerial);
                             leitorFacial.lstComandosCadastro.AddRange(ComunicacaoLeitorFacial.GerarComandosCadastro(new DriverFaceBrimenoSqlite().ListarComandosCadastros(dispositivo, Convert.ToInt64(cartao.NumeroCartao))));
@@ -1479,7 +1479,7 @@ namespace DriverFaceService.Servico.Online
                     if (cartao.NumeroCartao != null && cartao.NumeroCartao.Length > 0)
                     {
                         var saida26 = SaidaWiegand26(leitorFacial);
-                        if (new DriverFaceBrimenoSqlite().InserirComando(leitorFacial, preparePersonRonda(cartao), 9, saida26))
+                        if (new DriverFaceBrimenoSqlite().InserirComando(leitorFacial, preparePersonRonda(cartao), (int)Utils.TipoComandos.InserirCartao, saida26))
                         {
                             Utils.Logs($"Usuário registrado com sucesso > [id: {cartao.PersonId} - cartão: {cartao.NumeroCartao}] - '{cartao.Nome}'", leitorFacial.NumeroSerial);
                             leitorFacial.lstComandosCadastro.AddRange(ComunicacaoLeitorFacial.GerarComandosCadastro(new DriverFaceBrimenoSqlite().ListarComandosCadastros(dispositivo, Convert.ToInt64(cartao.NumeroCartao))));
