@@ -22,7 +22,7 @@ namespace DriverFaceService.Facial.Comando
             cmd = "setuserinfo";
             enrollid = _usuario.id;
             name = _usuario.nome;
-            backupnum = 50;
+            backupnum = (int)Enums.BackupNum.Foto;
             record = DriverFaceService.Servico.Utils.FormatarImagemPadraoLeitor(_usuario.foto, 800, 800, 50L, true);
             admin = _usuario.admin == true ? 1 : 0;
             return (T)(object)this;

@@ -644,7 +644,7 @@ namespace DriverFaceService.Servico.Online
                 leitor.NumeroSerial = e.Dados.sn;
                 leitor.Status = true;
                 Thread.Sleep(10);
-                OnlineControllerFace.GetInstance().manager.NotificarEvento(leitor.Id, leitor.Gmt, 2);
+                OnlineControllerFace.GetInstance().manager.NotificarEvento(leitor.Id, leitor.Gmt, (byte)Provedor.Constantes.EventosFuncionamento.Online);
                 OnlineControllerFace.GetInstance().ConfigurarEquipamento(leitor);
                 Thread.Sleep(200);
                 leitor.lstComandosCadastro.AddRange(GerarComandosCadastro(new DriverFaceService.DA.DriverFaceBrimenoSqlite().ListarComandosCadastros(leitor.Id)));
@@ -728,7 +728,7 @@ namespace DriverFaceService.Servico.Online
             if (leitor != null)
             {
                 leitor.Status = false;
-                OnlineControllerFace.GetInstance().manager.NotificarEvento(leitor.Id, leitor.Gmt, 3);
+                OnlineControllerFace.GetInstance().manager.NotificarEvento(leitor.Id, leitor.Gmt, (byte)Provedor.Constantes.EventosFuncionamento.OffLine);
             }
             else
             {
@@ -768,7 +768,7 @@ namespace DriverFaceService.Servico.Online
                     if (leitor != null)
                     {
 
-                        if (e.Usuario.backupnum == 50 && !e.Usuario.result && e.Usuario.msg.ToLower().Contains("face is double"))
+                        if (e.Usuario.backupnum == (int)Facial.Enums.BackupNum.Foto && !e.Usuario.result && e.Usuario.msg.ToLower().Contains("face is double"))
                         {
                             if (leitor.Cliente.State == WebSocketSharp.WebSocketState.Open)
                             {
@@ -961,7 +961,7 @@ namespace DriverFaceService.Servico.Online
                     }
 
                     List<FacesEquipamento> lista = new List<FacesEquipamento>() { usuarioRecebido };
-                    ProcessosPendentes processo = new ProcessosPendentes() { Status = 0, IdLeitorFacial = leitor.Id, IdTipoManutencao = 5, delay = 1, SegundosMaximoEspera = 4000 };
+                    ProcessosPendentes processo = new ProcessosPendentes() { Status = 0, IdLeitorFacial = leitor.Id, IdTipoManutencao = (int)Provedor.Constantes.TipoManutencao.ReceberFaces, delay = 1, SegundosMaximoEspera = 4000 };
                     leitor.ProcessoAtual = processo;
 
 
