@@ -122,12 +122,12 @@ namespace DriverFaceService.DA
                             {
                                 senha = leitor.SenhaAdmin.ToString();
                                 System.Text.RegularExpressions.Regex oRegex = new System.Text.RegularExpressions.Regex("^[0-9]+$");
-                                senha = oRegex.IsMatch(senha) ? senha : "123456";
-                                senha = senha.Length > 8 ? "123456" : senha;
+                                senha = oRegex.IsMatch(senha) ? senha : Provedor.Constantes.SENHA_ADMIN_PADRAO;
+                                senha = senha.Length > 8 ? Provedor.Constantes.SENHA_ADMIN_PADRAO : senha;
                             }
                             else
                             {
-                                senha = "123456";
+                                senha = Provedor.Constantes.SENHA_ADMIN_PADRAO;
                             }
                             AtualizarLeitorFacial(leitor, senha);
                         }
@@ -460,7 +460,7 @@ namespace DriverFaceService.DA
         {
             try
             {
-                ConfiguracoesGerais.PortaLeitorFacial = registro.PortaLeitor == null ? 7792 : registro.PortaLeitor.Valor;
+                ConfiguracoesGerais.PortaLeitorFacial = registro.PortaLeitor == null ? Provedor.Constantes.PORTA_PADRAO_LEITOR_FACIAL : registro.PortaLeitor.Valor;
                 return true;
             }
             catch (Exception e)

@@ -2,7 +2,7 @@ namespace DriverFaceService.Servico
 {
     public class ConfiguracoesGerais
     {
-        private static int portaLeitorFacial = 7792;
+        private static int portaLeitorFacial = Provedor.Constantes.PORTA_PADRAO_LEITOR_FACIAL;
         /// <summary>
         /// Porta que os leitores acertam no driver
         /// </summary>
@@ -12,7 +12,7 @@ namespace DriverFaceService.Servico
             {
                 if (portaLeitorFacial == 0)
                 {
-                    portaLeitorFacial = 7792;
+                    portaLeitorFacial = Provedor.Constantes.PORTA_PADRAO_LEITOR_FACIAL;
                 }
                 return portaLeitorFacial;
             }

@@ -233,7 +233,7 @@ namespace DriverFaceService.Servico
             {
                 return false;
             }
-            if ((Convert.ToInt32(cartaoTemp.Substring(3, cartaoTemp.Length - 3)) > 65535) || Convert.ToInt32(cartaoTemp.Substring(0, 3)) > 255)
+            if ((Convert.ToInt32(cartaoTemp.Substring(3, cartaoTemp.Length - 3)) > Provedor.Constantes.NUMERO_MAXIMO_WIEGAND) || Convert.ToInt32(cartaoTemp.Substring(0, 3)) > 255)
             {
                 return false;
             }

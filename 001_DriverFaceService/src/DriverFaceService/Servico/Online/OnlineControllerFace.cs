@@ -1032,12 +1032,12 @@ namespace DriverFaceService.Servico.Online
                 {
                     return senha.Valor;
                 }
-                return "123456";
+                return Provedor.Constantes.SENHA_ADMIN_PADRAO;
             }
             catch (Exception ex)
             {
                 Utils.Erro(ex);
-                return "123456";
+                return Provedor.Constantes.SENHA_ADMIN_PADRAO;
             }
         }
 
@@ -1432,7 +1432,7 @@ namespace DriverFaceService.Servico.Online
         {
             foreach (LeitorFacial leitor in leitores)
             {
-                driverQuerys.ZeraProcessosPendentes(leitor.Id, "Status atualizado na inicialização por estar travado como Processando");
+                driverQuerys.ZeraProcessosPendentes(leitor.Id, Provedor.Constantes.MSG_DESCRICAO_ZERA_STATUS);
             }
         }
 
