@@ -42,14 +42,12 @@ namespace DriverFaceService.DA.Bancos
         public DbCommand Comando(string query, DbConnection conexao)
         {
 
-            DbCommand comando = new SQLiteCommand(query, (SQLiteConnection)conexao);
-            return comando;
+            return new SQLiteCommand(query, (SQLiteConnection)conexao);
         }
 
         public DbParameter Parametro(string parameterName, object value)
         {
-            var parametro = new SQLiteParameter(parameterName, value);
-            return parametro;
+            return new SQLiteParameter(parameterName, value);
         }
 
         public DbParameter ParametroDateTime(string parameterName, object value)

@@ -443,7 +443,6 @@ namespace DriverFaceService.Servico.Online
 
         public bool SolicitarAcesso(LeitorFacial dadosLeitor, DateTime dataAcesso, byte feriado, long cartao)
         {
-            string pessoa1 = "";
             try
             {
                 CydeVik.Entidades.RequisicaoAcesso requisicao = new CydeVik.Entidades.RequisicaoAcesso();
@@ -453,7 +452,7 @@ namespace DriverFaceService.Servico.Online
                 requisicao.Feriado = feriado;
                 requisicao.Gmt = dadosLeitor.Gmt;
                 requisicao.Leitor = dadosLeitor.AcessoAtual.idLeitoAcesso;
-                requisicao.Pessoa = pessoa1;
+                requisicao.Pessoa = "";
 
                 dadosLeitor.NumeroMensagemAtual++;
                 OnlineControllerFace.GetInstance().manager.DriverCliente.MsgEnvioSenior = new CydeVik.DriverCliente.Envio.M02_02RequisicaoAcesso(dadosLeitor.NumeroMensagemAtual, requisicao);

@@ -152,9 +152,7 @@ namespace DriverFaceService.Servico.Online
         {
             try
             {
-                bool retorno = ComunicacaoLeitorFacial.AbrirPortaComunicacao(porta);
-
-                return retorno;
+                return ComunicacaoLeitorFacial.AbrirPortaComunicacao(porta);
             }
             catch (Exception ex)
             {
@@ -481,7 +479,7 @@ namespace DriverFaceService.Servico.Online
                 if (onLine == 0)
                 {
                     notificacaoAcesso.FaixaCredito = 255;
-                    notificacaoAcesso.TipoEvento = Convert.ToByte(1);
+                    notificacaoAcesso.TipoEvento = 1;
                 }
                 else
                 {
@@ -912,7 +910,7 @@ namespace DriverFaceService.Servico.Online
                 DateTime dataNova = e.Data;
                 if (device.DispositivoIntegrado != null)
                 {
-                    dataAtual = dataNova.AddMinutes((int)device.DispositivoIntegrado.Gmt);
+                    dataAtual = dataNova.AddMinutes(device.DispositivoIntegrado.Gmt);
                 }
                 device.Cliente.EnviarComandoAtualizarData(dataAtual);
                 DriverFaceBrimeno.Utils.LogInfo($"Leitor [{device.Id}: {device.NumeroSerial}] com data e hora atualizados", device.NumeroSerial);
@@ -1516,9 +1514,7 @@ namespace DriverFaceService.Servico.Online
         #region Métodos de verificação do driver
         internal bool ValidacoesIniciais()
         {
-            bool registroCarregado = CarregarInformacoesBanco(CarregarRegistro());
-
-            return registroCarregado;
+            return CarregarInformacoesBanco(CarregarRegistro());
         }
 
         private RegistroConf CarregarRegistro()

@@ -9,8 +9,7 @@ namespace DriverFaceService.Servico.BI.Dominio
 
         public List<LeitorFacial> Leitores()
         {
-            var processo = OnlineControllerFace.GetInstance().Sistema.Leitores(-1L);
-            return processo;
+            return OnlineControllerFace.GetInstance().Sistema.Leitores(-1L);
         }
 
     }
