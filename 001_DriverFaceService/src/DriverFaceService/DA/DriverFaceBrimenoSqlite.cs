@@ -21,7 +21,7 @@ namespace DriverFaceService.DA
             return valor?.Replace("'", "''");
         }
 
-        public void RegistraLeitores(LeitorFacial leitor, bool sincrozado)
+        public void RegistraLeitores(LeitorFacial leitor, bool sincronizado)
         {
             try
             {
@@ -47,7 +47,7 @@ namespace DriverFaceService.DA
                         {
                             ExecuteNonQuery($"INSERT INTO LeitorFacial(IdLeitorFacial, " +
                             $"NumeroSerial, Ip, Status, Sincronizado, Gmt {admincol}) " +
-                            $"VALUES ({leitor.Id}, @NumeroSerial, @Ip, 'False', '{sincrozado}',{leitor.Gmt} {adminstr})", parametros);
+                            $"VALUES ({leitor.Id}, @NumeroSerial, @Ip, 'False', '{sincronizado}',{leitor.Gmt} {adminstr})", parametros);
                         }
                     }
                 }

@@ -358,7 +358,7 @@ namespace DriverFaceService.Servico.Online
                                 leitor.AcessoAtual.UltimoAcesso = System.DateTime.Now;
                                 leitor.AcessoAtual.DataAcessoLeitor = dataAcesso;
                                 leitor.AcessoAtual.cartaoUltimoAcesso = cartao.ToString();
-                                leitor.AcessoAtual.idLeitoAcesso = BuscarLeitorBiometriaFacial(leitor.DispositivoIntegrado);
+                                leitor.AcessoAtual.idLeitorAcesso = BuscarLeitorBiometriaFacial(leitor.DispositivoIntegrado);
                                 leitor.AcessoAtual.Respondido = false;
                                 if (Math.Abs(dataAcesso.AddMinutes(-(leitor.Gmt)).Subtract(DateTime.UtcNow).TotalMilliseconds) < 3000)
                                 {
@@ -451,7 +451,7 @@ namespace DriverFaceService.Servico.Online
                 var dataSemHora = new DateTime(requisicao.Data.Year, requisicao.Data.Month, requisicao.Data.Day);
                 requisicao.Feriado = feriado;
                 requisicao.Gmt = dadosLeitor.Gmt;
-                requisicao.Leitor = dadosLeitor.AcessoAtual.idLeitoAcesso;
+                requisicao.Leitor = dadosLeitor.AcessoAtual.idLeitorAcesso;
                 requisicao.Pessoa = "";
 
                 dadosLeitor.NumeroMensagemAtual++;
@@ -485,7 +485,7 @@ namespace DriverFaceService.Servico.Online
                 return false;
         }
 
-        public bool ResposderAcessoEquipamento(LeitorFacial leitor, CydeVik.Evento.RetornoAcesso respostaAcesso, DateTime dataAcesso)
+        public bool ResponderAcessoEquipamento(LeitorFacial leitor, CydeVik.Evento.RetornoAcesso respostaAcesso, DateTime dataAcesso)
         {
             try
             {

@@ -452,7 +452,7 @@ namespace DriverFaceService.Servico.Online
             {
                 Console.WriteLine("Recebeu resposta do acesso");
                 device.AcessoAtual.Respondido = true;
-                ComunicacaoLeitorFacial.ResposderAcessoEquipamento(device, e, device.AcessoAtual.DataAcessoLeitor);
+                ComunicacaoLeitorFacial.ResponderAcessoEquipamento(device, e, device.AcessoAtual.DataAcessoLeitor);
                 device.AcessoAtual.RetornoAcesso = e.Resposta.SubRetorno;
                 device.AcessoAtual.NivelPessoa = e.Resposta.NivelAtualPessoa;
                 device.AcessoAtual.FaixaCreditoAcesso = e.Resposta.FaixaCreditoAcesso;
@@ -471,7 +471,7 @@ namespace DriverFaceService.Servico.Online
                 notificacaoAcesso.Funcao = 0;
                 notificacaoAcesso.Gmt = leitor.Gmt;
                 notificacaoAcesso.Cartao = Convert.ToInt64(leitor.AcessoAtual.cartaoUltimoAcesso);
-                notificacaoAcesso.Leitor = leitor.AcessoAtual.idLeitoAcesso;
+                notificacaoAcesso.Leitor = leitor.AcessoAtual.idLeitorAcesso;
                 notificacaoAcesso.Online = onLine;
                 notificacaoAcesso.Funcao = 0;
                 notificacaoAcesso.Nivel = proximoNivel(leitor);
@@ -507,7 +507,7 @@ namespace DriverFaceService.Servico.Online
         /// <param name="leitorFacial">Leitor a ser consultado</param>
         private byte proximoNivel(LeitorFacial leitorFacial)
         {
-            DispositivoLeitor disp = (DispositivoLeitor)leitorFacial.DispositivoIntegrado.DispositivoFilho.Find(a => a.DeveciId == leitorFacial.AcessoAtual.idLeitoAcesso);
+            DispositivoLeitor disp = (DispositivoLeitor)leitorFacial.DispositivoIntegrado.DispositivoFilho.Find(a => a.DeveciId == leitorFacial.AcessoAtual.idLeitorAcesso);
             if (disp != null)
             {
                 if ((disp.Direcao == 0) && (leitorFacial.AcessoAtual.NivelPessoa == disp.ProximoNivel))
@@ -528,7 +528,7 @@ namespace DriverFaceService.Servico.Online
         /// <param name="leitorFacial">Leitor a ser consultado</param>
         private byte DefinirDirecao(LeitorFacial leitorFacial)
         {
-            DispositivoLeitor disp = (DispositivoLeitor)leitorFacial.DispositivoIntegrado.DispositivoFilho.Find(a => a.DeveciId == leitorFacial.AcessoAtual.idLeitoAcesso);
+            DispositivoLeitor disp = (DispositivoLeitor)leitorFacial.DispositivoIntegrado.DispositivoFilho.Find(a => a.DeveciId == leitorFacial.AcessoAtual.idLeitorAcesso);
             if (disp != null)
             {
                 if (disp.Direcao == 0)

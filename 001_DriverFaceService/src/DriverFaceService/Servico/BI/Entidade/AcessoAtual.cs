@@ -9,7 +9,7 @@ namespace DriverFaceService.Servico.BI.Entidade
         /// <summary>
         /// Recebe o ID do Leitor Leitura (Só é preenchido em leitores Wiegand)
         /// </summary>
-        public int idLeitoAcesso { get; set; } = 0;
+        public int idLeitorAcesso { get; set; } = 0;
 
         /// <summary>
         /// Recebe a Data do Acesso do Usuário no WebSocket
