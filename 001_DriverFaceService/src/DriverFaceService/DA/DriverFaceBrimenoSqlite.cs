@@ -379,19 +379,19 @@ namespace DriverFaceService.DA
                             FROM Comandos            
                             WHERE idLeitorFacial = " + idLeitor.ToString() + " LIMIT 50";
 
-            using (DbDataReader leitor = ExecuteReader(query))
+            using (DbDataReader reader = ExecuteReader(query))
             {
-                while (leitor.Read())
+                while (reader.Read())
                 {
                     DriverFaceCadastro pessoa = new DriverFaceCadastro();
-                    pessoa.Id = ValidarDadoInt(leitor["id"]);
-                    pessoa.IdTipoComando = ValidarDadoInt(leitor["IdTipoFacial"]);
-                    pessoa.IdUsuario = ValidarDadoInt64(leitor["idUsuario"]);
-                    pessoa.Cartao = ValidarDadoString(leitor["cartao"]);
-                    pessoa.Nome = ValidarDadoString(leitor["nome"]);
-                    pessoa.personId = ValidarDadoString(leitor["personId"]);
+                    pessoa.Id = ValidarDadoInt(reader["id"]);
+                    pessoa.IdTipoComando = ValidarDadoInt(reader["IdTipoFacial"]);
+                    pessoa.IdUsuario = ValidarDadoInt64(reader["idUsuario"]);
+                    pessoa.Cartao = ValidarDadoString(reader["cartao"]);
+                    pessoa.Nome = ValidarDadoString(reader["nome"]);
+                    pessoa.personId = ValidarDadoString(reader["personId"]);
                     pessoa.TemFoto = !string.IsNullOrEmpty(pessoa.personId);
-                    pessoa.Admin = ValidarDadoBool(leitor["admin"]);
+                    pessoa.Admin = ValidarDadoBool(reader["admin"]);
                     list.Add(pessoa);
                 }
             }
@@ -409,19 +409,19 @@ namespace DriverFaceService.DA
                             WHERE idLeitorFacial = " + idLeitor.ToString() + "" +
                             " AND idUsuario  = " + cartao.ToString();
 
-            using (DbDataReader leitor = ExecuteReader(query))
+            using (DbDataReader reader = ExecuteReader(query))
             {
-                while (leitor.Read())
+                while (reader.Read())
                 {
                     DriverFaceCadastro pessoa = new DriverFaceCadastro();
-                    pessoa.Id = ValidarDadoInt(leitor["id"]);
-                    pessoa.IdTipoComando = ValidarDadoInt(leitor["IdTipoFacial"]);
-                    pessoa.IdUsuario = ValidarDadoInt64(leitor["idUsuario"]);
-                    pessoa.Cartao = ValidarDadoString(leitor["cartao"]);
-                    pessoa.Nome = ValidarDadoString(leitor["nome"]);
-                    pessoa.personId = ValidarDadoString(leitor["personId"]);
+                    pessoa.Id = ValidarDadoInt(reader["id"]);
+                    pessoa.IdTipoComando = ValidarDadoInt(reader["IdTipoFacial"]);
+                    pessoa.IdUsuario = ValidarDadoInt64(reader["idUsuario"]);
+                    pessoa.Cartao = ValidarDadoString(reader["cartao"]);
+                    pessoa.Nome = ValidarDadoString(reader["nome"]);
+                    pessoa.personId = ValidarDadoString(reader["personId"]);
                     pessoa.TemFoto = true;
-                    pessoa.Admin = ValidarDadoBool(leitor["admin"]);
+                    pessoa.Admin = ValidarDadoBool(reader["admin"]);
                     list.Add(pessoa);
                 }
             }

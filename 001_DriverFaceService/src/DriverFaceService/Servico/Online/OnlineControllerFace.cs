@@ -244,11 +244,11 @@ namespace DriverFaceService.Servico.Online
             foreach (int item in e.Dispositivos)
             {
                 sqlite.DeletaLeitor(item);
-                var dispositivoban = GetInstance().Leitores.FirstOrDefault(x => x.Id == item);
-                if (dispositivoban != null && dispositivoban.Cliente != null && dispositivoban.Cliente.State == WebSocketState.Open)
+                var leitorExcluido = GetInstance().Leitores.FirstOrDefault(x => x.Id == item);
+                if (leitorExcluido != null && leitorExcluido.Cliente != null && leitorExcluido.Cliente.State == WebSocketState.Open)
                 {
-                    GetInstance().Leitores.Remove(dispositivoban);
-                    dispositivoban.Cliente.FecharConexaoLeitor();
+                    GetInstance().Leitores.Remove(leitorExcluido);
+                    leitorExcluido.Cliente.FecharConexaoLeitor();
                 }
             }
         }
@@ -1059,8 +1059,8 @@ namespace DriverFaceService.Servico.Online
 
         private static void RemoverLeitorNaoConfigurado(List<DispositivoGerenciador> dispositivos, DriverFaceBrimenoSqlite driverFaceBase, List<LeitorFacial> leitoresBase)
         {
-            var idsLista2 = dispositivos.Select(x => x.DeveciId).ToHashSet();
-            var leitoresRemover = leitoresBase.Where(x => !idsLista2.Contains(x.Id)).ToList();
+            var idsDispositivos = dispositivos.Select(x => x.DeveciId).ToHashSet();
+            var leitoresRemover = leitoresBase.Where(x => !idsDispositivos.Contains(x.Id)).ToList();
             foreach (LeitorFacial item in leitoresRemover)
             {
                 driverFaceBase.DeletaLeitor(item.Id);
@@ -1137,10 +1137,10 @@ namespace DriverFaceService.Servico.Online
                                 }
                                 else
                                 {
-                                    FacesBase fanesvazias = new FacesBase { Nome = person.idtPes };
-                                    if (!listaFacesEmpty.Contains(fanesvazias))
+                                    FacesBase faceVazia = new FacesBase { Nome = person.idtPes };
+                                    if (!listaFacesEmpty.Contains(faceVazia))
                                     {
-                                        listaFacesEmpty.Add(fanesvazias);
+                                        listaFacesEmpty.Add(faceVazia);
                                         personSendWork.Remove(person);
                                     }
                                 }
@@ -1155,10 +1155,10 @@ namespace DriverFaceService.Servico.Online
                     {
                         if (existePersonAntiga)
                         {
-                            FacesBase fanesvazias = new FacesBase { Nome = person.idtPes };
-                            if (!listaFacesEmpty.Contains(fanesvazias))
+                            FacesBase faceVazia = new FacesBase { Nome = person.idtPes };
+                            if (!listaFacesEmpty.Contains(faceVazia))
                             {
-                                listaFacesEmpty.Add(fanesvazias);
+                                listaFacesEmpty.Add(faceVazia);
                                 personSendWork.Remove(person);
                             }
                         }
@@ -1502,13 +1502,13 @@ namespace DriverFaceService.Servico.Online
 
         private PersonRonda preparePersonRonda(Cartao cartao)
         {
-            var persrond = new PersonRonda();
-            persrond.cartao = cartao.NumeroCartao;
-            persrond.idtPes = cartao.PersonId;
-            persrond.dataFoto = DateTime.Now;
-            persrond.name = "Pessoa " + cartao.PersonId;
+            var pessoa = new PersonRonda();
+            pessoa.cartao = cartao.NumeroCartao;
+            pessoa.idtPes = cartao.PersonId;
+            pessoa.dataFoto = DateTime.Now;
+            pessoa.name = "Pessoa " + cartao.PersonId;
 
-            return persrond;
+            return pessoa;
         }
 
         #region Métodos de verificação do driver
