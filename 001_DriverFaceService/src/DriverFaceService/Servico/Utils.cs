@@ -142,13 +142,13 @@ namespace DriverFaceService.Servico
         /// </summary>
         private static string VerificaDiretorioTemp()
         {
-            string r = CaminhoLog() == "" ? AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\LOG" : CaminhoLog();
-            r = r + "\\" + System.DateTime.Now.ToString("yyyyMMdd");
-            if (!Directory.Exists(r))
+            string diretorio = CaminhoLog() == "" ? AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\LOG" : CaminhoLog();
+            diretorio = diretorio + "\\" + System.DateTime.Now.ToString("yyyyMMdd");
+            if (!Directory.Exists(diretorio))
             {
-                Directory.CreateDirectory(r);
+                Directory.CreateDirectory(diretorio);
             }
-            return r;
+            return diretorio;
         }
 
         private static string CaminhoLog()
@@ -338,7 +338,7 @@ namespace DriverFaceService.Servico
         #endregion
 
         // NAO REMOVER. ELA É USADA NO SALVAR O LOG!!
-        internal static void logComunicacao(string v)
+        internal static void logComunicacao(string mensagem)
         {
             StreamWriter streamWritter = null;
             try
@@ -348,7 +348,7 @@ namespace DriverFaceService.Servico
                 path = VerificaDiretorioTemp() + "\\logInfo_Comunicacao.txt";
 
                 streamWritter = new StreamWriter(path, true);
-                streamWritter.WriteLine("[" + DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss") + "] - " + v);
+                streamWritter.WriteLine("[" + DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss") + "] - " + mensagem);
             }
             catch
             {

@@ -27,11 +27,11 @@ namespace DriverFaceService.Facial.WebSocket
         private Dictionary<string, Action<JObject>> mensagemEntrada { get; set; }
 
 
-        public Mensagem(ServiceEventos i, bool aceitaConexao)
+        public Mensagem(ServiceEventos eventos, bool aceitaConexao)
         {
             equipamento = "";
             this.aceitaConexao = aceitaConexao;
-            svRetorno = i;
+            svRetorno = eventos;
             serviceComando = new ServiceComando(this,svRetorno);
             serviceRetorno = new ServiceRetorno(this, svRetorno);
             IniciarMensagemEntrada();

@@ -205,11 +205,11 @@ namespace DriverFaceService.Facial.WebSocket
             }
         }
 
-        internal void ExcluiuTodos(bool v, Mensagem conexao)
+        internal void ExcluiuTodos(bool excluiu, Mensagem conexao)
         {
             try
             {
-                NotificarExcluirTodos s = new NotificarExcluirTodos(v, conexao);
+                NotificarExcluirTodos s = new NotificarExcluirTodos(excluiu, conexao);
                 if (OnExcluirTodos != null)
                 {
                     OnExcluirTodos?.Invoke(this, s);

@@ -40,8 +40,8 @@ namespace DriverFaceService.Facial.WebSocket
         }
         void ProcessarCleanUser(JObject json)
         {
-            string r = json["result"].ToString();
-            if (r.ToLower().Equals("true"))
+            string resultado = json["result"].ToString();
+            if (resultado.ToLower().Equals("true"))
             {
                 retorno.ExcluiuTodos(true,mensagem);
             }
@@ -58,8 +58,8 @@ namespace DriverFaceService.Facial.WebSocket
         }
         void ProcessarUsuarioRemovido(JObject json)
         {
-            string s = json["result"].ToString();
-            if (s.ToLower().Equals("true"))
+            string resultado = json["result"].ToString();
+            if (resultado.ToLower().Equals("true"))
             {
                 using (RetornoUsuarioCartao usuario = System.Text.Json.JsonSerializer.Deserialize<RetornoUsuarioCartao>(json.ToString()))
                 {

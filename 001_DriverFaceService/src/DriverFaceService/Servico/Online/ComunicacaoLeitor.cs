@@ -397,10 +397,10 @@ namespace DriverFaceService.Servico.Online
         {
             try
             {
-                var idLeitorFacial = dispositivoIntegrado.DispositivoFilho.Find(a => a.Categoria == CydeVik.Utils.CategoriaDispositivo.Leitor && (a as DispositivoLeitor).TecnologiaBio == 99);
-                if (idLeitorFacial != null)
+                var leitorFacial = dispositivoIntegrado.DispositivoFilho.Find(a => a.Categoria == CydeVik.Utils.CategoriaDispositivo.Leitor && (a as DispositivoLeitor).TecnologiaBio == 99);
+                if (leitorFacial != null)
                 {
-                    return idLeitorFacial.DeveciId;
+                    return leitorFacial.DeveciId;
                 }
                 else
                 {
@@ -659,13 +659,13 @@ namespace DriverFaceService.Servico.Online
         {
             DateTime dataHoraAtual = DateTime.Now;
 
-            var a = DateTime.Now.AddMinutes(TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).TotalMinutes * -1);
+            var dataHoraUtc = DateTime.Now.AddMinutes(TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).TotalMinutes * -1);
 
             if (leitor.DispositivoIntegrado != null)
             {
                 if (leitor.DispositivoIntegrado.Gmt != 0)
                 {
-                    dataHoraAtual = a.AddMinutes(leitor.DispositivoIntegrado.Gmt);
+                    dataHoraAtual = dataHoraUtc.AddMinutes(leitor.DispositivoIntegrado.Gmt);
                 }
             }
             leitor.Cliente.EnviarComandoAtualizarData(dataHoraAtual);
