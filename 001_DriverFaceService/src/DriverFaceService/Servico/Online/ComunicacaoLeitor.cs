@@ -491,7 +491,7 @@ namespace DriverFaceService.Servico.Online
             {
                 string mensagem = PreencherMensagemAcesso(leitor, respostaAcesso.Resposta);
                 var cmd = new Facial.Comando.ResponderAcessoLiberado();
-                cmd.access = (byte)(respostaAcesso.Resposta.SubRetorno == 1 ? 1 : 0);
+                cmd.access = (byte)(respostaAcesso.Resposta.SubRetorno == (int)Provedor.Constantes.SubRetornoSenior.Permitido ? 1 : 0);
                 cmd.voice = mensagem;
                 cmd.result = true;
                 cmd.ret = "sendlog";
@@ -960,7 +960,7 @@ namespace DriverFaceService.Servico.Online
                     }
 
                     List<FacesEquipamento> lista = new List<FacesEquipamento>() { usuarioRecebido };
-                    ProcessosPendentes processo = new ProcessosPendentes() { Status = 0, IdLeitorFacial = leitor.Id, IdTipoManutencao = (int)Provedor.Constantes.TipoManutencao.ReceberFaces, delay = 1, SegundosMaximoEspera = 4000 };
+                    ProcessosPendentes processo = new ProcessosPendentes() { Status = (int)Provedor.Enumeradores.StatusProcesso.criado, IdLeitorFacial = leitor.Id, IdTipoManutencao = (int)Provedor.Constantes.TipoManutencao.ReceberFaces, delay = 1, SegundosMaximoEspera = 4000 };
                     leitor.ProcessoAtual = processo;
 
 

@@ -1232,7 +1232,7 @@ namespace DriverFaceService.Servico.Online
                             {
                                 IdLeitorFacial = idleitor,
                                 SegundosMaximoEspera = 10000,
-                                Status = 0,
+                                Status = (int)Provedor.Enumeradores.StatusProcesso.criado,
                                 IdProcesso = 1,
                                 MacOrigemProcesso = "Sync"
                             };
@@ -1297,7 +1297,7 @@ namespace DriverFaceService.Servico.Online
 
             if (adminCadastrar.Count > 0)
             {
-                ProcessosPendentes apagarUsuario = new ProcessosPendentes { IdLeitorFacial = idLeitorFacial, IdProcesso = 2, MacOrigemProcesso = "SyncAdmin", Status = 0 };
+                ProcessosPendentes apagarUsuario = new ProcessosPendentes { IdLeitorFacial = idLeitorFacial, IdProcesso = 2, MacOrigemProcesso = "SyncAdmin", Status = (int)Provedor.Enumeradores.StatusProcesso.criado };
 
                 LeitorFacial leitorPendente = new LeitorFacial { Id = idLeitorFacial, ProcessoAtual = apagarUsuario};
             }
@@ -1305,7 +1305,7 @@ namespace DriverFaceService.Servico.Online
 
             if (userAdmin.id > 0)
             {
-                ProcessosPendentes mudarSenha = new ProcessosPendentes { IdLeitorFacial = idLeitorFacial, IdProcesso = 1, MacOrigemProcesso = "SyncAdmin", Status = 0 };
+                ProcessosPendentes mudarSenha = new ProcessosPendentes { IdLeitorFacial = idLeitorFacial, IdProcesso = 1, MacOrigemProcesso = "SyncAdmin", Status = (int)Provedor.Enumeradores.StatusProcesso.criado };
 
                 LeitorFacial leitorPendente = new LeitorFacial{Id= idLeitorFacial, ProcessoAtual = mudarSenha, };
                 List<Usuario> usuarios = new List<Usuario> { userAdmin };
