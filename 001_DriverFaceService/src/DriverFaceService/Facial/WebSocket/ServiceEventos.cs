@@ -161,11 +161,11 @@ namespace DriverFaceService.Facial.WebSocket
                 DriverFaceService.Servico.Utils.Erro(" Não gerou evento OnNotificaListaRetorno \n\r" + e.StackTrace, "Geral");
             }
         }
-        public void NotificarCapacidadeLeitor(RetornoCapacidadeLeitor lista, Mensagem conexao)
+        public void NotificarCapacidadeLeitor(RetornoCapacidadeLeitor capacidade, Mensagem conexao)
         {
             try
             {
-                NotificaReceberCapacidadeLeitor s = new NotificaReceberCapacidadeLeitor(lista, conexao);
+                NotificaReceberCapacidadeLeitor s = new NotificaReceberCapacidadeLeitor(capacidade, conexao);
                 if (OnNotificaReceberCapacidadeLeitor != null)
                 {
                     OnNotificaReceberCapacidadeLeitor?.Invoke(typeof(ComunicacaoLeitor), s);

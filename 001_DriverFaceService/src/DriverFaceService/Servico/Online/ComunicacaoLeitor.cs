@@ -585,10 +585,10 @@ namespace DriverFaceService.Servico.Online
             {
                 return;
             }
-            if (e.Lista.useduser >= e.Lista.usersize || e.Lista.usedface >= e.Lista.facesize)
+            if (e.Capacidade.useduser >= e.Capacidade.usersize || e.Capacidade.usedface >= e.Capacidade.facesize)
             {
-                var log = $"O Leitor Facial {e.Conexao.equipamento} atingiu a capacidade máxima de {e.Lista.usersize} usuários cadastrados.";
-                string erro = $"O Leitor Facial atingiu a capacidade máxima de {e.Lista.usersize} usuários cadastrados.";
+                var log = $"O Leitor Facial {e.Conexao.equipamento} atingiu a capacidade máxima de {e.Capacidade.usersize} usuários cadastrados.";
+                string erro = $"O Leitor Facial atingiu a capacidade máxima de {e.Capacidade.usersize} usuários cadastrados.";
                 Utils.Erro(log, "Geral");
 
                 if (leitor.lstComandosCadastro.Count > 0)

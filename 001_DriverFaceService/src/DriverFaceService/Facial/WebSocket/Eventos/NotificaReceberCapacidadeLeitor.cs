@@ -5,13 +5,13 @@ namespace DriverFaceService.Facial.WebSocket.Eventos
 {
     public class NotificaReceberCapacidadeLeitor : EventArgs
     {
-        private RetornoCapacidadeLeitor lista;
+        private RetornoCapacidadeLeitor capacidade;
         public Mensagem Conexao { get; set; }
-        public NotificaReceberCapacidadeLeitor(RetornoCapacidadeLeitor lista, Mensagem conexao)
+        public NotificaReceberCapacidadeLeitor(RetornoCapacidadeLeitor capacidade, Mensagem conexao)
         {
             Conexao = conexao;
-            Lista = lista;
+            Capacidade = capacidade;
         }
-        public RetornoCapacidadeLeitor Lista { get => lista; set => lista = value; }
+        public RetornoCapacidadeLeitor Capacidade { get => capacidade; set => capacidade = value; }
     }
 }
