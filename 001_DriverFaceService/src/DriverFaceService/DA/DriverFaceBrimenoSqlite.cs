@@ -21,7 +21,7 @@ namespace DriverFaceService.DA
             return valor?.Replace("'", "''");
         }
 
-        public void RegistraLeitores(LeitorFacial leitor, bool sincrozado)
+        public void RegistraLeitores(LeitorFacial leitor, bool sincronizado)
         {
             try
             {
@@ -47,7 +47,7 @@ namespace DriverFaceService.DA
                         {
                             ExecuteNonQuery($"INSERT INTO LeitorFacial(IdLeitorFacial, " +
                             $"NumeroSerial, Ip, Status, Sincronizado, Gmt {admincol}) " +
-                            $"VALUES ({leitor.Id}, @NumeroSerial, @Ip, 'False', '{sincrozado}',{leitor.Gmt} {adminstr})", parametros);
+                            $"VALUES ({leitor.Id}, @NumeroSerial, @Ip, 'False', '{sincronizado}',{leitor.Gmt} {adminstr})", parametros);
                         }
                     }
                 }
@@ -122,12 +122,12 @@ namespace DriverFaceService.DA
                             {
                                 senha = leitor.SenhaAdmin.ToString();
                                 System.Text.RegularExpressions.Regex oRegex = new System.Text.RegularExpressions.Regex("^[0-9]+$");
-                                senha = oRegex.IsMatch(senha) ? senha : "123456";
-                                senha = senha.Length > 8 ? "123456" : senha;
+                                senha = oRegex.IsMatch(senha) ? senha : Provedor.Constantes.SENHA_ADMIN_PADRAO;
+                                senha = senha.Length > 8 ? Provedor.Constantes.SENHA_ADMIN_PADRAO : senha;
                             }
                             else
                             {
-                                senha = "123456";
+                                senha = Provedor.Constantes.SENHA_ADMIN_PADRAO;
                             }
                             AtualizarLeitorFacial(leitor, senha);
                         }
@@ -379,19 +379,19 @@ namespace DriverFaceService.DA
                             FROM Comandos            
                             WHERE idLeitorFacial = " + idLeitor.ToString() + " LIMIT 50";
 
-            using (DbDataReader leitor = ExecuteReader(query))
+            using (DbDataReader reader = ExecuteReader(query))
             {
-                while (leitor.Read())
+                while (reader.Read())
                 {
                     DriverFaceCadastro pessoa = new DriverFaceCadastro();
-                    pessoa.Id = ValidarDadoInt(leitor["id"]);
-                    pessoa.IdTipoComando = ValidarDadoInt(leitor["IdTipoFacial"]);
-                    pessoa.IdUsuario = ValidarDadoInt64(leitor["idUsuario"]);
-                    pessoa.Cartao = ValidarDadoString(leitor["cartao"]);
-                    pessoa.Nome = ValidarDadoString(leitor["nome"]);
-                    pessoa.personId = ValidarDadoString(leitor["personId"]);
+                    pessoa.Id = ValidarDadoInt(reader["id"]);
+                    pessoa.IdTipoComando = ValidarDadoInt(reader["IdTipoFacial"]);
+                    pessoa.IdUsuario = ValidarDadoInt64(reader["idUsuario"]);
+                    pessoa.Cartao = ValidarDadoString(reader["cartao"]);
+                    pessoa.Nome = ValidarDadoString(reader["nome"]);
+                    pessoa.personId = ValidarDadoString(reader["personId"]);
                     pessoa.TemFoto = !string.IsNullOrEmpty(pessoa.personId);
-                    pessoa.Admin = ValidarDadoBool(leitor["admin"]);
+                    pessoa.Admin = ValidarDadoBool(reader["admin"]);
                     list.Add(pessoa);
                 }
             }
@@ -409,19 +409,19 @@ namespace DriverFaceService.DA
                             WHERE idLeitorFacial = " + idLeitor.ToString() + "" +
                             " AND idUsuario  = " + cartao.ToString();
 
-            using (DbDataReader leitor = ExecuteReader(query))
+            using (DbDataReader reader = ExecuteReader(query))
             {
-                while (leitor.Read())
+                while (reader.Read())
                 {
                     DriverFaceCadastro pessoa = new DriverFaceCadastro();
-                    pessoa.Id = ValidarDadoInt(leitor["id"]);
-                    pessoa.IdTipoComando = ValidarDadoInt(leitor["IdTipoFacial"]);
-                    pessoa.IdUsuario = ValidarDadoInt64(leitor["idUsuario"]);
-                    pessoa.Cartao = ValidarDadoString(leitor["cartao"]);
-                    pessoa.Nome = ValidarDadoString(leitor["nome"]);
-                    pessoa.personId = ValidarDadoString(leitor["personId"]);
+                    pessoa.Id = ValidarDadoInt(reader["id"]);
+                    pessoa.IdTipoComando = ValidarDadoInt(reader["IdTipoFacial"]);
+                    pessoa.IdUsuario = ValidarDadoInt64(reader["idUsuario"]);
+                    pessoa.Cartao = ValidarDadoString(reader["cartao"]);
+                    pessoa.Nome = ValidarDadoString(reader["nome"]);
+                    pessoa.personId = ValidarDadoString(reader["personId"]);
                     pessoa.TemFoto = true;
-                    pessoa.Admin = ValidarDadoBool(leitor["admin"]);
+                    pessoa.Admin = ValidarDadoBool(reader["admin"]);
                     list.Add(pessoa);
                 }
             }
@@ -460,7 +460,7 @@ namespace DriverFaceService.DA
         {
             try
             {
-                ConfiguracoesGerais.PortaLeitorFacial = registro.PortaLeitor == null ? 7792 : registro.PortaLeitor.Valor;
+                ConfiguracoesGerais.PortaLeitorFacial = registro.PortaLeitor == null ? Provedor.Constantes.PORTA_PADRAO_LEITOR_FACIAL : registro.PortaLeitor.Valor;
                 return true;
             }
             catch (Exception e)

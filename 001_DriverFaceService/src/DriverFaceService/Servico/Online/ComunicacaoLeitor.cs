@@ -129,13 +129,13 @@ namespace DriverFaceService.Servico.Online
             {
                 switch (dado.IdTipoComando)
                 {
-                    case 1: //ENVIAR                        
+                    case (int)Utils.TipoComandos.Inserir:
                         comando = GerarComandoEnvio(dado);
                         break;
-                    case 2: //EXCLUIR                        
+                    case (int)Utils.TipoComandos.Excluir:
                         comando = GerarComandoExclusao(dado);
                         break;
-                    case 8: //EXCLUIR TODOS                        
+                    case (int)Utils.TipoComandos.ExcluirTodos:
                         comando = GerarComandoExclusaoTodos(dado);
                         break;
                 }
@@ -214,16 +214,16 @@ namespace DriverFaceService.Servico.Online
                 {
                     switch (dado.IdTipoComando)
                     {
-                        case 1: //ENVIAR
+                        case (int)Utils.TipoComandos.Inserir:
                             comando = gerarComandoEnvio(dado);
                             break;
-                        case 2: //EXCLUIR
+                        case (int)Utils.TipoComandos.Excluir:
                             comando = gerarComandoExclusao(dado);
                             break;
-                        case 8: //EXCLUIR TODOS
+                        case (int)Utils.TipoComandos.ExcluirTodos:
                             comando = gerarComandoExclusaoTodos(dado);
                             break;
-                        case 9: //ENVIAR APENAS O CARTÃO
+                        case (int)Utils.TipoComandos.InserirCartao:
                             comando = gerarComandoEnvioCartao(dado);
                             break;
                     }
@@ -358,7 +358,7 @@ namespace DriverFaceService.Servico.Online
                                 leitor.AcessoAtual.UltimoAcesso = System.DateTime.Now;
                                 leitor.AcessoAtual.DataAcessoLeitor = dataAcesso;
                                 leitor.AcessoAtual.cartaoUltimoAcesso = cartao.ToString();
-                                leitor.AcessoAtual.idLeitoAcesso = BuscarLeitorBiometriaFacial(leitor.DispositivoIntegrado);
+                                leitor.AcessoAtual.idLeitorAcesso = BuscarLeitorBiometriaFacial(leitor.DispositivoIntegrado);
                                 leitor.AcessoAtual.Respondido = false;
                                 if (Math.Abs(dataAcesso.AddMinutes(-(leitor.Gmt)).Subtract(DateTime.UtcNow).TotalMilliseconds) < 3000)
                                 {
@@ -397,10 +397,10 @@ namespace DriverFaceService.Servico.Online
         {
             try
             {
-                var idLeitorFacial = dispositivoIntegrado.DispositivoFilho.Find(a => a.Categoria == CydeVik.Utils.CategoriaDispositivo.Leitor && (a as DispositivoLeitor).TecnologiaBio == 99);
-                if (idLeitorFacial != null)
+                var leitorFacial = dispositivoIntegrado.DispositivoFilho.Find(a => a.Categoria == CydeVik.Utils.CategoriaDispositivo.Leitor && (a as DispositivoLeitor).TecnologiaBio == 99);
+                if (leitorFacial != null)
                 {
-                    return idLeitorFacial.DeveciId;
+                    return leitorFacial.DeveciId;
                 }
                 else
                 {
@@ -443,7 +443,6 @@ namespace DriverFaceService.Servico.Online
 
         public bool SolicitarAcesso(LeitorFacial dadosLeitor, DateTime dataAcesso, byte feriado, long cartao)
         {
-            string pessoa1 = "";
             try
             {
                 CydeVik.Entidades.RequisicaoAcesso requisicao = new CydeVik.Entidades.RequisicaoAcesso();
@@ -452,8 +451,8 @@ namespace DriverFaceService.Servico.Online
                 var dataSemHora = new DateTime(requisicao.Data.Year, requisicao.Data.Month, requisicao.Data.Day);
                 requisicao.Feriado = feriado;
                 requisicao.Gmt = dadosLeitor.Gmt;
-                requisicao.Leitor = dadosLeitor.AcessoAtual.idLeitoAcesso;
-                requisicao.Pessoa = pessoa1;
+                requisicao.Leitor = dadosLeitor.AcessoAtual.idLeitorAcesso;
+                requisicao.Pessoa = "";
 
                 dadosLeitor.NumeroMensagemAtual++;
                 OnlineControllerFace.GetInstance().manager.DriverCliente.MsgEnvioSenior = new CydeVik.DriverCliente.Envio.M02_02RequisicaoAcesso(dadosLeitor.NumeroMensagemAtual, requisicao);
@@ -486,13 +485,13 @@ namespace DriverFaceService.Servico.Online
                 return false;
         }
 
-        public bool ResposderAcessoEquipamento(LeitorFacial leitor, CydeVik.Evento.RetornoAcesso respostaAcesso, DateTime dataAcesso)
+        public bool ResponderAcessoEquipamento(LeitorFacial leitor, CydeVik.Evento.RetornoAcesso respostaAcesso, DateTime dataAcesso)
         {
             try
             {
                 string mensagem = PreencherMensagemAcesso(leitor, respostaAcesso.Resposta);
                 var cmd = new Facial.Comando.ResponderAcessoLiberado();
-                cmd.access = (byte)(respostaAcesso.Resposta.SubRetorno == 1 ? 1 : 0);
+                cmd.access = (byte)(respostaAcesso.Resposta.SubRetorno == (int)Provedor.Constantes.SubRetornoSenior.Permitido ? 1 : 0);
                 cmd.voice = mensagem;
                 cmd.result = true;
                 cmd.ret = "sendlog";
@@ -586,10 +585,10 @@ namespace DriverFaceService.Servico.Online
             {
                 return;
             }
-            if (e.Lista.useduser >= e.Lista.usersize || e.Lista.usedface >= e.Lista.facesize)
+            if (e.Capacidade.useduser >= e.Capacidade.usersize || e.Capacidade.usedface >= e.Capacidade.facesize)
             {
-                var log = $"O Leitor Facial {e.Conexao.equipamento} atingiu a capacidade máxima de {e.Lista.usersize} usuários cadastrados.";
-                string erro = $"O Leitor Facial atingiu a capacidade máxima de {e.Lista.usersize} usuários cadastrados.";
+                var log = $"O Leitor Facial {e.Conexao.equipamento} atingiu a capacidade máxima de {e.Capacidade.usersize} usuários cadastrados.";
+                string erro = $"O Leitor Facial atingiu a capacidade máxima de {e.Capacidade.usersize} usuários cadastrados.";
                 Utils.Erro(log, "Geral");
 
                 if (leitor.lstComandosCadastro.Count > 0)
@@ -644,7 +643,7 @@ namespace DriverFaceService.Servico.Online
                 leitor.NumeroSerial = e.Dados.sn;
                 leitor.Status = true;
                 Thread.Sleep(10);
-                OnlineControllerFace.GetInstance().manager.NotificarEvento(leitor.Id, leitor.Gmt, 2);
+                OnlineControllerFace.GetInstance().manager.NotificarEvento(leitor.Id, leitor.Gmt, (byte)Provedor.Constantes.EventosFuncionamento.Online);
                 OnlineControllerFace.GetInstance().ConfigurarEquipamento(leitor);
                 Thread.Sleep(200);
                 leitor.lstComandosCadastro.AddRange(GerarComandosCadastro(new DriverFaceService.DA.DriverFaceBrimenoSqlite().ListarComandosCadastros(leitor.Id)));
@@ -660,13 +659,13 @@ namespace DriverFaceService.Servico.Online
         {
             DateTime dataHoraAtual = DateTime.Now;
 
-            var a = DateTime.Now.AddMinutes(TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).TotalMinutes * -1);
+            var dataHoraUtc = DateTime.Now.AddMinutes(TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).TotalMinutes * -1);
 
             if (leitor.DispositivoIntegrado != null)
             {
                 if (leitor.DispositivoIntegrado.Gmt != 0)
                 {
-                    dataHoraAtual = a.AddMinutes(leitor.DispositivoIntegrado.Gmt);
+                    dataHoraAtual = dataHoraUtc.AddMinutes(leitor.DispositivoIntegrado.Gmt);
                 }
             }
             leitor.Cliente.EnviarComandoAtualizarData(dataHoraAtual);
@@ -728,7 +727,7 @@ namespace DriverFaceService.Servico.Online
             if (leitor != null)
             {
                 leitor.Status = false;
-                OnlineControllerFace.GetInstance().manager.NotificarEvento(leitor.Id, leitor.Gmt, 3);
+                OnlineControllerFace.GetInstance().manager.NotificarEvento(leitor.Id, leitor.Gmt, (byte)Provedor.Constantes.EventosFuncionamento.OffLine);
             }
             else
             {
@@ -768,7 +767,7 @@ namespace DriverFaceService.Servico.Online
                     if (leitor != null)
                     {
 
-                        if (e.Usuario.backupnum == 50 && !e.Usuario.result && e.Usuario.msg.ToLower().Contains("face is double"))
+                        if (e.Usuario.backupnum == (int)Facial.Enums.BackupNum.Foto && !e.Usuario.result && e.Usuario.msg.ToLower().Contains("face is double"))
                         {
                             if (leitor.Cliente.State == WebSocketSharp.WebSocketState.Open)
                             {
@@ -961,7 +960,7 @@ namespace DriverFaceService.Servico.Online
                     }
 
                     List<FacesEquipamento> lista = new List<FacesEquipamento>() { usuarioRecebido };
-                    ProcessosPendentes processo = new ProcessosPendentes() { Status = 0, IdLeitorFacial = leitor.Id, IdTipoManutencao = 5, delay = 1, SegundosMaximoEspera = 4000 };
+                    ProcessosPendentes processo = new ProcessosPendentes() { Status = (int)Provedor.Enumeradores.StatusProcesso.criado, IdLeitorFacial = leitor.Id, IdTipoManutencao = (int)Provedor.Constantes.TipoManutencao.ReceberFaces, delay = 1, SegundosMaximoEspera = 4000 };
                     leitor.ProcessoAtual = processo;
 
 

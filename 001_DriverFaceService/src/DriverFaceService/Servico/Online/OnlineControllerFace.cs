@@ -152,9 +152,7 @@ namespace DriverFaceService.Servico.Online
         {
             try
             {
-                bool retorno = ComunicacaoLeitorFacial.AbrirPortaComunicacao(porta);
-
-                return retorno;
+                return ComunicacaoLeitorFacial.AbrirPortaComunicacao(porta);
             }
             catch (Exception ex)
             {
@@ -246,11 +244,11 @@ namespace DriverFaceService.Servico.Online
             foreach (int item in e.Dispositivos)
             {
                 sqlite.DeletaLeitor(item);
-                var dispositivoban = GetInstance().Leitores.FirstOrDefault(x => x.Id == item);
-                if (dispositivoban != null && dispositivoban.Cliente != null && dispositivoban.Cliente.State == WebSocketState.Open)
+                var leitorExcluido = GetInstance().Leitores.FirstOrDefault(x => x.Id == item);
+                if (leitorExcluido != null && leitorExcluido.Cliente != null && leitorExcluido.Cliente.State == WebSocketState.Open)
                 {
-                    GetInstance().Leitores.Remove(dispositivoban);
-                    dispositivoban.Cliente.FecharConexaoLeitor();
+                    GetInstance().Leitores.Remove(leitorExcluido);
+                    leitorExcluido.Cliente.FecharConexaoLeitor();
                 }
             }
         }
@@ -454,7 +452,7 @@ namespace DriverFaceService.Servico.Online
             {
                 Console.WriteLine("Recebeu resposta do acesso");
                 device.AcessoAtual.Respondido = true;
-                ComunicacaoLeitorFacial.ResposderAcessoEquipamento(device, e, device.AcessoAtual.DataAcessoLeitor);
+                ComunicacaoLeitorFacial.ResponderAcessoEquipamento(device, e, device.AcessoAtual.DataAcessoLeitor);
                 device.AcessoAtual.RetornoAcesso = e.Resposta.SubRetorno;
                 device.AcessoAtual.NivelPessoa = e.Resposta.NivelAtualPessoa;
                 device.AcessoAtual.FaixaCreditoAcesso = e.Resposta.FaixaCreditoAcesso;
@@ -473,7 +471,7 @@ namespace DriverFaceService.Servico.Online
                 notificacaoAcesso.Funcao = 0;
                 notificacaoAcesso.Gmt = leitor.Gmt;
                 notificacaoAcesso.Cartao = Convert.ToInt64(leitor.AcessoAtual.cartaoUltimoAcesso);
-                notificacaoAcesso.Leitor = leitor.AcessoAtual.idLeitoAcesso;
+                notificacaoAcesso.Leitor = leitor.AcessoAtual.idLeitorAcesso;
                 notificacaoAcesso.Online = onLine;
                 notificacaoAcesso.Funcao = 0;
                 notificacaoAcesso.Nivel = proximoNivel(leitor);
@@ -481,7 +479,7 @@ namespace DriverFaceService.Servico.Online
                 if (onLine == 0)
                 {
                     notificacaoAcesso.FaixaCredito = 255;
-                    notificacaoAcesso.TipoEvento = Convert.ToByte(1);
+                    notificacaoAcesso.TipoEvento = 1;
                 }
                 else
                 {
@@ -509,7 +507,7 @@ namespace DriverFaceService.Servico.Online
         /// <param name="leitorFacial">Leitor a ser consultado</param>
         private byte proximoNivel(LeitorFacial leitorFacial)
         {
-            DispositivoLeitor disp = (DispositivoLeitor)leitorFacial.DispositivoIntegrado.DispositivoFilho.Find(a => a.DeveciId == leitorFacial.AcessoAtual.idLeitoAcesso);
+            DispositivoLeitor disp = (DispositivoLeitor)leitorFacial.DispositivoIntegrado.DispositivoFilho.Find(a => a.DeveciId == leitorFacial.AcessoAtual.idLeitorAcesso);
             if (disp != null)
             {
                 if ((disp.Direcao == 0) && (leitorFacial.AcessoAtual.NivelPessoa == disp.ProximoNivel))
@@ -530,7 +528,7 @@ namespace DriverFaceService.Servico.Online
         /// <param name="leitorFacial">Leitor a ser consultado</param>
         private byte DefinirDirecao(LeitorFacial leitorFacial)
         {
-            DispositivoLeitor disp = (DispositivoLeitor)leitorFacial.DispositivoIntegrado.DispositivoFilho.Find(a => a.DeveciId == leitorFacial.AcessoAtual.idLeitoAcesso);
+            DispositivoLeitor disp = (DispositivoLeitor)leitorFacial.DispositivoIntegrado.DispositivoFilho.Find(a => a.DeveciId == leitorFacial.AcessoAtual.idLeitorAcesso);
             if (disp != null)
             {
                 if (disp.Direcao == 0)
@@ -912,7 +910,7 @@ namespace DriverFaceService.Servico.Online
                 DateTime dataNova = e.Data;
                 if (device.DispositivoIntegrado != null)
                 {
-                    dataAtual = dataNova.AddMinutes((int)device.DispositivoIntegrado.Gmt);
+                    dataAtual = dataNova.AddMinutes(device.DispositivoIntegrado.Gmt);
                 }
                 device.Cliente.EnviarComandoAtualizarData(dataAtual);
                 DriverFaceBrimeno.Utils.LogInfo($"Leitor [{device.Id}: {device.NumeroSerial}] com data e hora atualizados", device.NumeroSerial);
@@ -1032,12 +1030,12 @@ namespace DriverFaceService.Servico.Online
                 {
                     return senha.Valor;
                 }
-                return "123456";
+                return Provedor.Constantes.SENHA_ADMIN_PADRAO;
             }
             catch (Exception ex)
             {
                 Utils.Erro(ex);
-                return "123456";
+                return Provedor.Constantes.SENHA_ADMIN_PADRAO;
             }
         }
 
@@ -1061,8 +1059,8 @@ namespace DriverFaceService.Servico.Online
 
         private static void RemoverLeitorNaoConfigurado(List<DispositivoGerenciador> dispositivos, DriverFaceBrimenoSqlite driverFaceBase, List<LeitorFacial> leitoresBase)
         {
-            var idsLista2 = dispositivos.Select(x => x.DeveciId).ToHashSet();
-            var leitoresRemover = leitoresBase.Where(x => !idsLista2.Contains(x.Id)).ToList();
+            var idsDispositivos = dispositivos.Select(x => x.DeveciId).ToHashSet();
+            var leitoresRemover = leitoresBase.Where(x => !idsDispositivos.Contains(x.Id)).ToList();
             foreach (LeitorFacial item in leitoresRemover)
             {
                 driverFaceBase.DeletaLeitor(item.Id);
@@ -1139,10 +1137,10 @@ namespace DriverFaceService.Servico.Online
                                 }
                                 else
                                 {
-                                    FacesBase fanesvazias = new FacesBase { Nome = person.idtPes };
-                                    if (!listaFacesEmpty.Contains(fanesvazias))
+                                    FacesBase faceVazia = new FacesBase { Nome = person.idtPes };
+                                    if (!listaFacesEmpty.Contains(faceVazia))
                                     {
-                                        listaFacesEmpty.Add(fanesvazias);
+                                        listaFacesEmpty.Add(faceVazia);
                                         personSendWork.Remove(person);
                                     }
                                 }
@@ -1157,10 +1155,10 @@ namespace DriverFaceService.Servico.Online
                     {
                         if (existePersonAntiga)
                         {
-                            FacesBase fanesvazias = new FacesBase { Nome = person.idtPes };
-                            if (!listaFacesEmpty.Contains(fanesvazias))
+                            FacesBase faceVazia = new FacesBase { Nome = person.idtPes };
+                            if (!listaFacesEmpty.Contains(faceVazia))
                             {
-                                listaFacesEmpty.Add(fanesvazias);
+                                listaFacesEmpty.Add(faceVazia);
                                 personSendWork.Remove(person);
                             }
                         }
@@ -1234,7 +1232,7 @@ namespace DriverFaceService.Servico.Online
                             {
                                 IdLeitorFacial = idleitor,
                                 SegundosMaximoEspera = 10000,
-                                Status = 0,
+                                Status = (int)Provedor.Enumeradores.StatusProcesso.criado,
                                 IdProcesso = 1,
                                 MacOrigemProcesso = "Sync"
                             };
@@ -1299,7 +1297,7 @@ namespace DriverFaceService.Servico.Online
 
             if (adminCadastrar.Count > 0)
             {
-                ProcessosPendentes apagarUsuario = new ProcessosPendentes { IdLeitorFacial = idLeitorFacial, IdProcesso = 2, MacOrigemProcesso = "SyncAdmin", Status = 0 };
+                ProcessosPendentes apagarUsuario = new ProcessosPendentes { IdLeitorFacial = idLeitorFacial, IdProcesso = 2, MacOrigemProcesso = "SyncAdmin", Status = (int)Provedor.Enumeradores.StatusProcesso.criado };
 
                 LeitorFacial leitorPendente = new LeitorFacial { Id = idLeitorFacial, ProcessoAtual = apagarUsuario};
             }
@@ -1307,7 +1305,7 @@ namespace DriverFaceService.Servico.Online
 
             if (userAdmin.id > 0)
             {
-                ProcessosPendentes mudarSenha = new ProcessosPendentes { IdLeitorFacial = idLeitorFacial, IdProcesso = 1, MacOrigemProcesso = "SyncAdmin", Status = 0 };
+                ProcessosPendentes mudarSenha = new ProcessosPendentes { IdLeitorFacial = idLeitorFacial, IdProcesso = 1, MacOrigemProcesso = "SyncAdmin", Status = (int)Provedor.Enumeradores.StatusProcesso.criado };
 
                 LeitorFacial leitorPendente = new LeitorFacial{Id= idLeitorFacial, ProcessoAtual = mudarSenha, };
                 List<Usuario> usuarios = new List<Usuario> { userAdmin };
@@ -1432,7 +1430,7 @@ namespace DriverFaceService.Servico.Online
         {
             foreach (LeitorFacial leitor in leitores)
             {
-                driverQuerys.ZeraProcessosPendentes(leitor.Id, "Status atualizado na inicialização por estar travado como Processando");
+                driverQuerys.ZeraProcessosPendentes(leitor.Id, Provedor.Constantes.MSG_DESCRICAO_ZERA_STATUS);
             }
         }
 
@@ -1446,7 +1444,7 @@ namespace DriverFaceService.Servico.Online
                     if (cartao.NumeroCartao != null && cartao.NumeroCartao.Length > 0)
                     {
                         var saida26 = SaidaWiegand26(leitorFacial);
-                        if (new DriverFaceBrimenoSqlite().InserirComando(leitorFacial, preparePersonRonda(cartao), 1, saida26))
+                        if (new DriverFaceBrimenoSqlite().InserirComando(leitorFacial, preparePersonRonda(cartao), (int)Utils.TipoComandos.Inserir, saida26))
                         {
                             Utils.Logs($"Usuário registrado com sucesso > [id: {cartao.PersonId} - cartão: {cartao.NumeroCartao}] - '{cartao.Nome}'", leitorFacial.NumeroSerial);
                             leitorFacial.lstComandosCadastro.AddRange(ComunicacaoLeitorFacial.GerarComandosCadastro(new DriverFaceBrimenoSqlite().ListarComandosCadastros(dispositivo, Convert.ToInt64(cartao.NumeroCartao))));
@@ -1479,7 +1477,7 @@ namespace DriverFaceService.Servico.Online
                     if (cartao.NumeroCartao != null && cartao.NumeroCartao.Length > 0)
                     {
                         var saida26 = SaidaWiegand26(leitorFacial);
-                        if (new DriverFaceBrimenoSqlite().InserirComando(leitorFacial, preparePersonRonda(cartao), 9, saida26))
+                        if (new DriverFaceBrimenoSqlite().InserirComando(leitorFacial, preparePersonRonda(cartao), (int)Utils.TipoComandos.InserirCartao, saida26))
                         {
                             Utils.Logs($"Usuário registrado com sucesso > [id: {cartao.PersonId} - cartão: {cartao.NumeroCartao}] - '{cartao.Nome}'", leitorFacial.NumeroSerial);
                             leitorFacial.lstComandosCadastro.AddRange(ComunicacaoLeitorFacial.GerarComandosCadastro(new DriverFaceBrimenoSqlite().ListarComandosCadastros(dispositivo, Convert.ToInt64(cartao.NumeroCartao))));
@@ -1504,21 +1502,19 @@ namespace DriverFaceService.Servico.Online
 
         private PersonRonda preparePersonRonda(Cartao cartao)
         {
-            var persrond = new PersonRonda();
-            persrond.cartao = cartao.NumeroCartao;
-            persrond.idtPes = cartao.PersonId;
-            persrond.dataFoto = DateTime.Now;
-            persrond.name = "Pessoa " + cartao.PersonId;
+            var pessoa = new PersonRonda();
+            pessoa.cartao = cartao.NumeroCartao;
+            pessoa.idtPes = cartao.PersonId;
+            pessoa.dataFoto = DateTime.Now;
+            pessoa.name = "Pessoa " + cartao.PersonId;
 
-            return persrond;
+            return pessoa;
         }
 
         #region Métodos de verificação do driver
         internal bool ValidacoesIniciais()
         {
-            bool registroCarregado = CarregarInformacoesBanco(CarregarRegistro());
-
-            return registroCarregado;
+            return CarregarInformacoesBanco(CarregarRegistro());
         }
 
         private RegistroConf CarregarRegistro()
