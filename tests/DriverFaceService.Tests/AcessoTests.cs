@@ -2,7 +2,7 @@ using Xunit;
 
 namespace DriverFaceService.Tests;
 
-/// <summary>Job 3: acesso no leitor (TIPO 7) -> M02_02 ao Senior -> resposta ao leitor e M02_01.</summary>
+/// <summary>Acesso no leitor (TIPO 7) -> M02_02 ao Senior -> resposta ao leitor e M02_01.</summary>
 public class AcessoTests
 {
     [Fact]

@@ -6,7 +6,7 @@ using Xunit;
 namespace DriverFaceService.Tests;
 
 /// <summary>
-/// Comandos do Senior aos dispositivos (jobs 6 a 11 e 13) numa execução como o README descreve: o stand-in do Senior
+/// Comandos do Senior aos dispositivos numa execução como o README descreve: o stand-in do Senior
 /// digita o comando, o serviço o trata e o stand-in do leitor (dispositivo 1, TIPO 7, GMT -180) recebe o que lhe cabe.
 /// Os números das mensagens digitadas no Senior começam em 1.
 /// </summary>

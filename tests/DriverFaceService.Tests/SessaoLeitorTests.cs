@@ -2,7 +2,7 @@ using Xunit;
 
 namespace DriverFaceService.Tests;
 
-/// <summary>Job 2: o leitor que envia reg é achado pelo endereço, configurado e anunciado ao Senior; ao cair, o Senior sabe.</summary>
+/// <summary>O leitor que envia reg é achado pelo endereço, configurado e anunciado ao Senior; ao cair, o Senior sabe.</summary>
 public class SessaoLeitorTests
 {
     /// <summary>Executa um comando na base do serviço da execução (o caminho que o código monta).</summary>

@@ -5,7 +5,7 @@ namespace DriverFaceService.Tests;
 public class SincronizacaoRondaTests
 {
     /// <summary>
-    /// Job 14: com a pessoa gravada no leitor (lista de cartões), a data da foto sem mudança no Senior Ronda não envia
+    /// Com a pessoa gravada no leitor (lista de cartões), a data da foto sem mudança no Senior Ronda não envia
     /// nada; mudada, a sincronização seguinte põe a face na fila do leitor e o leitor recebe o usuário de novo.
     /// </summary>
     [Fact]

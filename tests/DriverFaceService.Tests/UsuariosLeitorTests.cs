@@ -3,7 +3,7 @@ using Xunit;
 
 namespace DriverFaceService.Tests;
 
-/// <summary>Usuários nos leitores (jobs 4, 5 e 12): M05_03, M05_06, M05_43 e M05_44 do Senior até o leitor.</summary>
+/// <summary>Usuários nos leitores: M05_03, M05_06, M05_43 e M05_44 do Senior até o leitor.</summary>
 public class UsuariosLeitorTests
 {
     private static long Contar(Execucao e, string tabela)
