@@ -8,10 +8,10 @@ namespace DriverFaceBrimenoXT.Events
         public int Dispositivo { get; set; }
         public byte NumeroMensagem { get; set; }
 
-        public NotificarSolicitarDataHora(byte numeroMensagem,int dispoitivo)
+        public NotificarSolicitarDataHora(byte numeroMensagem,int dispositivo)
         {
             NumeroMensagem = numeroMensagem;
-            Dispositivo = dispoitivo;
+            Dispositivo = dispositivo;
         }
     }
 }
