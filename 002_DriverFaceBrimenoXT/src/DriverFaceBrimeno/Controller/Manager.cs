@@ -148,14 +148,14 @@ namespace DriverFaceBrimeno.Controller
                 {
                     if (person != null)
                     {
-                        int LocalPerson = persons.FindIndex(p => p.idtPes == person.idtPes);
-                        if (LocalPerson > -1)
+                        int indiceLocal = persons.FindIndex(p => p.idtPes == person.idtPes);
+                        if (indiceLocal > -1)
                         {
                             lstNowPersons.Add(person);
-                            if (person.dataFoto != persons[LocalPerson].dataFoto)
+                            if (person.dataFoto != persons[indiceLocal].dataFoto)
                             {
-                                persons[LocalPerson].dataFoto = person.dataFoto;
-                                lstUpdatePersons.Add(persons[LocalPerson]);
+                                persons[indiceLocal].dataFoto = person.dataFoto;
+                                lstUpdatePersons.Add(persons[indiceLocal]);
                             }
                         }
                     }
