@@ -38,7 +38,7 @@ namespace DriverFaceBrimeno
             StreamWriter log = null;
             try
             {
-                var path = (VerificaDiretorioTemp());
+                var path = VerificaDiretorioTemp();
 
                 log = new StreamWriter(FileNameLog(path, "Error", NumSerie), true);
                 log.WriteLine("[" + DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss") + "] - " + mensage);
@@ -106,7 +106,7 @@ namespace DriverFaceBrimeno
         /// <returns></returns>
         private static string VerificaDiretorioTemp()
         {
-            var path = $"{(CaminhoLog() == "" ? AppDomain.CurrentDomain.BaseDirectory.ToString() + @"\LOG\" : CaminhoLog())}";
+            var path = $"{(CaminhoLog() == "" ? AppDomain.CurrentDomain.BaseDirectory + @"\LOG\" : CaminhoLog())}";
             path = $"{path}\\{DateTime.Now.ToString("yyyyMMdd")}";
             if (!Directory.Exists(path))
                 Directory.CreateDirectory(path);
