@@ -19,7 +19,6 @@ namespace DriverFace
         /// <param name="stoppingToken">Parâmetro que checa se é necessário interromper a thread</param>
         protected override async Task ExecuteAsync(CancellationToken stoppingToken)
         {
-            TimeSpan span = new TimeSpan(0, 1, 0);
             try
             {
                 rodaControle = new Thread(OnlineControllerFace.GetInstance().IniciarMaquina);

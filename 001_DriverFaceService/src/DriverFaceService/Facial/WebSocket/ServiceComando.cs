@@ -80,7 +80,7 @@ namespace DriverFaceService.Facial.WebSocket
                         id = long.Parse(reg.enrollid.ToString()),
                         nome = reg.name,
                         foto = Convert.FromBase64String(reg.record),
-                        admin = reg.admin == 1 ? true : false
+                        admin = reg.admin == 1
                     };
                     retorno.NotificarRetornoNovoUsuario(reg.result, usuario, mensagem);
                 }

@@ -263,7 +263,7 @@ namespace DriverFaceService.Servico.Online
             Facial.Comando.Comandos cmd = new Facial.Comando.EnviarUsuario();
             cmd.idComandoPendente = dado.Id;
             dado.foto = DriverFaceBrimeno.Controller.Manager.GetInstance().SearchPhoto(dado.personId.ToString());
-            dado.TemFoto = (dado.foto != null && dado.foto.Length > 0) ? true : false;
+            dado.TemFoto = dado.foto != null && dado.foto.Length > 0;
             cmd = cmd.MontarComando<Facial.Comando.EnviarUsuario>(dado);
             return cmd;
         }
@@ -588,7 +588,6 @@ namespace DriverFaceService.Servico.Online
             if (e.Capacidade.useduser >= e.Capacidade.usersize || e.Capacidade.usedface >= e.Capacidade.facesize)
             {
                 var log = $"O Leitor Facial {e.Conexao.equipamento} atingiu a capacidade máxima de {e.Capacidade.usersize} usuários cadastrados.";
-                string erro = $"O Leitor Facial atingiu a capacidade máxima de {e.Capacidade.usersize} usuários cadastrados.";
                 Utils.Erro(log, "Geral");
 
                 if (leitor.lstComandosCadastro.Count > 0)

@@ -29,7 +29,7 @@ namespace DriverFaceService.Servico.BI.Entidade
 
             TemCartao = Cartao != null && Cartao.Length > 0;
 
-            TemFace = retornoUsuario?.faceflag == 1 ? true : false;
+            TemFace = retornoUsuario?.faceflag == 1;
 
             IdLeitorFacial = leitor.Id;
 
