@@ -1050,10 +1050,10 @@ public class DriverCliente
     /// <summary>
     ///     Usado para notificar manager sobre a atualização de alguma foto de pessoa cadastrada no dispositivo
     /// </summary>
-    public void RaiseM05_43AtualizacaoFoto(int disposito, string cpf, string personId, DateTime dataAtualizacaoFoto,
+    public void RaiseM05_43AtualizacaoFoto(int dispositivo, string cpf, string personId, DateTime dataAtualizacaoFoto,
         byte numero)
     {
-        var evento = new FotoAtualizada(disposito, cpf, personId, dataAtualizacaoFoto) { NumeroMensagem = numero };
+        var evento = new FotoAtualizada(dispositivo, cpf, personId, dataAtualizacaoFoto) { NumeroMensagem = numero };
 
         if (OnFotoAtualizada05_43 != null)
             OnFotoAtualizada05_43(this, evento);

@@ -40,9 +40,9 @@ namespace CydeVik.DriverCliente.Recepcao
 
                 int status = Convert.ToInt32(DeslocaArrayBytes(ref Conteudo, 1)[0]); ;
       
-                int idListaThread = BitConverter.ToInt32(DeslocaArrayBytesNumeros(ref Conteudo, 4), 0);
+                int dispositivo = BitConverter.ToInt32(DeslocaArrayBytesNumeros(ref Conteudo, 4), 0);
                 
-                Driver.RaiseM05_09StatusLista(numero, idListaThread, status);
+                Driver.RaiseM05_09StatusLista(numero, dispositivo, status);
             }
             catch (Exception e)
             {

@@ -35,12 +35,12 @@ namespace CydeVik.DriverCliente.Recepcao
                 byte Numero = msg.Numero;
                 byte[] byteArray = new byte[msg.Conteudo.Length];
                 Array.Copy(msg.Conteudo, byteArray, msg.Conteudo.Length);
-                int dataLength = BitConverter.ToInt32(DeslocaArrayBytesNumeros(ref byteArray, 4), 0);
+                int dispositivo = BitConverter.ToInt32(DeslocaArrayBytesNumeros(ref byteArray, 4), 0);
                 string personId = System.Text.Encoding.Default.GetString(DeslocaArrayBytes(ref byteArray, 23));
                 DateTime updateTimeStamp = Utils.ConverterNumeroParaData(BitConverter.ToInt64(DeslocaArrayBytesNumeros(ref byteArray, 8), 0));
                 string cpf = System.Text.Encoding.Default.GetString(DeslocaArrayBytes(ref byteArray, 12));
 
-                Driver.RaiseM05_43AtualizacaoFoto(dataLength, cpf, personId, updateTimeStamp, Numero);
+                Driver.RaiseM05_43AtualizacaoFoto(dispositivo, cpf, personId, updateTimeStamp, Numero);
 
             }
             catch (Exception ex)

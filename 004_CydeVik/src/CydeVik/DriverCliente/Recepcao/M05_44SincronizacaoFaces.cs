@@ -40,7 +40,7 @@ namespace CydeVik.DriverCliente.Recepcao
 
                 List<DadosPessoaFoto> listaDados = new List<DadosPessoaFoto>();
 
-                int qtdDados = BitConverter.ToInt32(DeslocaArrayBytesNumeros(ref byteArray, 4), 0);
+                int dispositivo = BitConverter.ToInt32(DeslocaArrayBytesNumeros(ref byteArray, 4), 0);
                 int qtd = BitConverter.ToInt32(DeslocaArrayBytesNumeros(ref byteArray, 4), 0);
 
 
@@ -55,7 +55,7 @@ namespace CydeVik.DriverCliente.Recepcao
                     listaDados.Add(dados);
 
                 }
-                Driver.RaiseM05_44AtualizacaoFoto(listaDados, qtdDados, Numero);
+                Driver.RaiseM05_44AtualizacaoFoto(listaDados, dispositivo, Numero);
             }
             catch (Exception ex)
             {
