@@ -64,11 +64,11 @@ namespace CydeVik.DriverCliente.Recepcao
                 if (Conteudo.Length >= 4)
                 {
                     //DO WHILE COM AS DEMAIS PESSOAS - pois 23 so da 1, os demais precisam de 24                
-                    int porcessadoraId = 0;
+                    int processadoraId = 0;
                     do
                     {
-                        porcessadoraId = BitConverter.ToInt32(DeslocaArrayBytesNumeros(ref Conteudo, 4), 0);
-                        if (porcessadoraId > 0)
+                        processadoraId = BitConverter.ToInt32(DeslocaArrayBytesNumeros(ref Conteudo, 4), 0);
+                        if (processadoraId > 0)
                         {
                             string PersonId = System.Text.Encoding.Default.GetString(DeslocaArrayBytes(ref Conteudo, 23));
                             string cpfPessoa = System.Text.Encoding.Default.GetString(DeslocaArrayBytes(ref Conteudo, 12));
@@ -79,7 +79,7 @@ namespace CydeVik.DriverCliente.Recepcao
                             }
                         }
 
-                    } while (porcessadoraId > 0 && Conteudo.Length > 4);
+                    } while (processadoraId > 0 && Conteudo.Length > 4);
                 }
        
                 Driver.RaiseM05_32ListaListaCartoesEmpregadoRep(numero, response, dispositivo, listaEmpRep);

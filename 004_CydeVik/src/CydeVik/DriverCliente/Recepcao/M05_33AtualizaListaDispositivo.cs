@@ -127,14 +127,14 @@ namespace CydeVik.DriverCliente.Recepcao
 
                 if (type == 2)
                 {
-                    var ex = new List<int>();
+                    var dispositivosExcluidos = new List<int>();
                     short qtdp = BitConverter.ToInt16(DeslocaArrayBytesNumeros(ref Conteudo, 2), 0);
                     for (int i = 0; i < qtdp; i++)
                     {
-                        ex.Add(BitConverter.ToInt32(DeslocaArrayBytesNumeros(ref Conteudo, 4), 0));
+                        dispositivosExcluidos.Add(BitConverter.ToInt32(DeslocaArrayBytesNumeros(ref Conteudo, 4), 0));
                         Thread.Sleep(1);
                     }
-                    Driver.RaiseExcluirDispositivosM05_33(obj.Numero, ex);
+                    Driver.RaiseExcluirDispositivosM05_33(obj.Numero, dispositivosExcluidos);
                 }
                 else
                 {
