@@ -37,7 +37,7 @@ namespace CydeVik.DriverCliente.Envio
             Numero = numero;
             Tipo = 5;
             Codigo = 16;
-            TamanhoCabecalho = BitConverter.GetBytes((ushort)9);
+            TamanhoCabecalho = BitConverter.GetBytes(Utils.TAMANHO_CABECALHO);
 
             if (requisicao.Pessoa != "" && requisicao.Pessoa !=null)
             {

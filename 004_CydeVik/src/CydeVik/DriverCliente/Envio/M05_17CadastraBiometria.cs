@@ -56,7 +56,7 @@ namespace CydeVik.DriverCliente.Envio
             Numero = numero;
             Tipo = 5;
             Codigo = 17;
-            TamanhoCabecalho = BitConverter.GetBytes((ushort)9);
+            TamanhoCabecalho = BitConverter.GetBytes(Utils.TAMANHO_CABECALHO);
 
             if (listaTemplate.Pessoa != "" && listaTemplate.Pessoa != null)
             {

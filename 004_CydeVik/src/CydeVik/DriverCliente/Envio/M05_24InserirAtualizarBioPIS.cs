@@ -36,7 +36,7 @@ namespace CydeVik.DriverCliente.Envio
             Numero = numero;
             Tipo = 5;
             Codigo = 24;
-            TamanhoCabecalho = BitConverter.GetBytes((ushort)9);
+            TamanhoCabecalho = BitConverter.GetBytes(Utils.TAMANHO_CABECALHO);
 
             if (listaTemplate.Pis != "" && listaTemplate.Pis != null)
             {

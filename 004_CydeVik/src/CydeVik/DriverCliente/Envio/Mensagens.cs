@@ -20,7 +20,7 @@ namespace CydeVik.DriverCliente.Envio
             this.Numero = numero;
             this.Tipo = 0;
             this.Codigo = 0;
-            this.TamanhoCabecalho = BitConverter.GetBytes((ushort)9);
+            this.TamanhoCabecalho = BitConverter.GetBytes(Utils.TAMANHO_CABECALHO);
         }
 
         public override IEnumerator GetEnumerator()
@@ -96,7 +96,7 @@ namespace CydeVik.DriverCliente.Envio
             this.Numero = numero;
             this.Tipo = 0;
             this.Codigo = 1;
-            this.TamanhoCabecalho = BitConverter.GetBytes((ushort)9);
+            this.TamanhoCabecalho = BitConverter.GetBytes(Utils.TAMANHO_CABECALHO);
             this.Retorno = retorno;
             this.Descricao = Encoding.Default.GetBytes(descricao); ;
             this.TamanhoDescricao = BitConverter.GetBytes(Convert.ToInt16(this.Descricao.Length));
@@ -187,10 +187,10 @@ namespace CydeVik.DriverCliente.Envio
             this.Tamanho = BitConverter.GetBytes(this.tamanhoPacote);
 
             this.Numero = numero;
-            this.Protocolo = 8;
+            this.Protocolo = Utils.PROTOCOLO_SENIOR;
             this.Tipo = 1;
             this.Codigo = 1;
-            this.TamanhoCabecalho = BitConverter.GetBytes((ushort)10);
+            this.TamanhoCabecalho = BitConverter.GetBytes(Utils.TAMANHO_CABECALHO_AUTENTICACAO);
 
 
         }
@@ -271,7 +271,7 @@ namespace CydeVik.DriverCliente.Envio
             this.Numero = numero;
             Tipo = 1;
             Codigo = 2;
-            TamanhoCabecalho = BitConverter.GetBytes((ushort)9);
+            TamanhoCabecalho = BitConverter.GetBytes(Utils.TAMANHO_CABECALHO);
             this.data = new byte[4];
             this.tamanhoPacote = (UInt32)(9 + data.Length);
             Tamanho = BitConverter.GetBytes(this.tamanhoPacote);

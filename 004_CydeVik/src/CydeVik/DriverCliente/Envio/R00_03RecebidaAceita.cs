@@ -11,7 +11,7 @@ namespace CydeVik.DriverCliente.Envio
             Numero = numero;
             Tipo = 0;
             Codigo = 3;
-            TamanhoCabecalho = BitConverter.GetBytes((ushort)9);
+            TamanhoCabecalho = BitConverter.GetBytes(Utils.TAMANHO_CABECALHO);
         }
 
         public override IEnumerator GetEnumerator()

@@ -18,7 +18,7 @@ namespace CydeVik.DriverCliente.Envio
             Numero = numero;
             Tipo = 5;
             Codigo = 0;
-            TamanhoCabecalho = BitConverter.GetBytes((ushort)9);
+            TamanhoCabecalho = BitConverter.GetBytes(Utils.TAMANHO_CABECALHO);
             dispositivo = BitConverter.GetBytes(status.Dispositivo);
             qtdregistro = BitConverter.GetBytes(status.Registros);
             qtdBytesUsados = BitConverter.GetBytes(status.Qtdbytes);

@@ -28,7 +28,7 @@ namespace CydeVik.DriverCliente.Envio
                 calculoTamanho += (uint)(statusDispositivo.Propriedade.Length + statusDispositivo.Valor.Length + 2);
                 listaStatus.Add(statusDispositivo);
             }
-            TamanhoCabecalho = BitConverter.GetBytes((ushort)9);
+            TamanhoCabecalho = BitConverter.GetBytes(Utils.TAMANHO_CABECALHO);
             tamanhoPacote = 9 + calculoTamanho;
             Tamanho = BitConverter.GetBytes(tamanhoPacote);
         }

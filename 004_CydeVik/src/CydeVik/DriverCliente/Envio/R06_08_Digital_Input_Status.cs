@@ -28,7 +28,7 @@ namespace CydeVik.DriverCliente.Envio
                 listaStatus.Add(obj); 
             }
 
-            TamanhoCabecalho = BitConverter.GetBytes(Convert.ToUInt16(9));
+            TamanhoCabecalho = BitConverter.GetBytes(Utils.TAMANHO_CABECALHO);
             tamanhoPacote = Convert.ToUInt32(9 + tamanhoStatus);
             Tamanho = BitConverter.GetBytes(tamanhoPacote);
         }

@@ -18,7 +18,7 @@ namespace CydeVik.DriverCliente.Envio
             Numero = numero;
             Tipo = 6;
             Codigo = 9;
-            TamanhoCabecalho = BitConverter.GetBytes(Convert.ToUInt16(9));
+            TamanhoCabecalho = BitConverter.GetBytes(Utils.TAMANHO_CABECALHO);
             tamanhoPacote = Convert.ToUInt32(9 + this.dispositivo.Length + this.quantidadeEventosAcesso.Length + this.quantidadeEventosAlarme.Length);
             Tamanho = BitConverter.GetBytes(tamanhoPacote);
         }
