@@ -40,18 +40,18 @@ namespace CydeVik.Entidades
             this.subRetorno = Convert.ToInt32(this.DeslocaArrayBytesNumeros(ref array, 1)[0]);
             this.TipoPessoa = Convert.ToInt32(this.DeslocaArrayBytesNumeros(ref array, 1)[0]);
             this.AtualizacaoSmartCard(ref array);
-            if (this.subRetorno == 4)
+            if (this.subRetorno == (int)Utils.TipoAcesso.NegadoValidade)
             {
                 this.dataFinalValidade = Utils.ConverterNumeroParaData(BitConverter.ToInt64(this.DeslocaArrayBytesNumeros(ref array, 8), 0));
                 return;
             }
-            if (this.subRetorno == 6)
+            if (this.subRetorno == (int)Utils.TipoAcesso.NegadoAfastamento)
             {
                 this.dataInicioAfastamento = Utils.ConverterNumeroParaData(BitConverter.ToInt64(this.DeslocaArrayBytesNumeros(ref array, 8), 0));
                 this.dataFinalAfastamento = Utils.ConverterNumeroParaData(BitConverter.ToInt64(this.DeslocaArrayBytesNumeros(ref array, 8), 0));
                 return;
             }
-            if (this.subRetorno == 1)
+            if (this.subRetorno == (int)Utils.TipoAcesso.Permitido)
             {
                 this.mensagemAcessoLiberado = Encoding.Default.GetString(this.DeslocaArrayBytes(ref array, 32));
                 this.nivelAtualPessoa = this.DeslocaArrayBytesNumeros(ref array, 1)[0];
