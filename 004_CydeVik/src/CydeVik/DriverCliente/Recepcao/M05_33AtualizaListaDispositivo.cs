@@ -125,7 +125,7 @@ namespace CydeVik.DriverCliente.Recepcao
                 dispositivos = new List<DispositivoGerenciador>();
                 byte type = DeslocaArrayBytes(ref Conteudo, 1)[0];
 
-                if (type == 2)
+                if (type == (byte)Utils.Operacao.Excluir)
                 {
                     var dispositivosExcluidos = new List<int>();
                     short qtdp = BitConverter.ToInt16(DeslocaArrayBytesNumeros(ref Conteudo, 2), 0);
