@@ -150,7 +150,7 @@ namespace CydeVik
             try
             {
                 DateTime timeZero = DateTime.Parse("01/01/1970");
-                return timeZero.AddSeconds((double)data);
+                return timeZero.AddSeconds(data);
             }
             catch (Exception ex)
             { LOGManager.GetInstance().GravaLogException(ex); }

@@ -284,7 +284,7 @@ public class DriverCliente
 
 
                 LOGManager.GetInstance()
-                    .GravarLogSenior(msgRespostaSenior.GetType().Name.ToString(), pacote);
+                    .GravarLogSenior(msgRespostaSenior.GetType().Name, pacote);
 
                 Thread.Sleep(1);
                 if (msgRespostaSenior.RespondeMensagemRecebida)
@@ -331,7 +331,7 @@ public class DriverCliente
             // Envia a msg se ela for válida
             if (MsgEnvioSenior.ValidarMensagem(bytesArray))
             {
-                LOGManager.GetInstance().GravarLogSenior(MsgEnvioSenior.GetType().Name.ToString(), bytesArray);
+                LOGManager.GetInstance().GravarLogSenior(MsgEnvioSenior.GetType().Name, bytesArray);
 
                 resultado = Send(bytesArray);
             }
@@ -1199,8 +1199,7 @@ public class DriverCliente
         }
         catch (Exception erro)
         {
-            var logManager = LOGManager.GetInstance();
-            logManager.GravaLogException(erro);
+            LOGManager.GetInstance().GravaLogException(erro);
             throw erro;
         }
     }

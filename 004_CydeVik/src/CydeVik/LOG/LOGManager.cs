@@ -344,7 +344,7 @@ namespace CydeVik.LOG
 
         private static string VerificaDiretorioTemp()
         {
-            string diretorioTemporario = (CaminhoLog() == "" ? AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\LOG" : CaminhoLog());
+            string diretorioTemporario = (CaminhoLog() == "" ? AppDomain.CurrentDomain.BaseDirectory + "\\LOG" : CaminhoLog());
             diretorioTemporario += "\\" + System.DateTime.Now.ToString("yyyyMMdd");
             if (!Directory.Exists(diretorioTemporario))
             {

@@ -45,7 +45,7 @@ namespace CydeVik.DriverCliente.Envio
             {
                 this.MontarPacote(this.Numero);
                 int posicao = 0;
-                byte[] mensagem = new byte[(int)9];
+                byte[] mensagem = new byte[9];
                 this.AcrescentarPacote(ref posicao, ref mensagem, Tamanho);
                 this.AcrescentarPacote(ref posicao, ref mensagem, Numero);
                 this.AcrescentarPacote(ref posicao, ref mensagem, Tipo);
@@ -98,7 +98,7 @@ namespace CydeVik.DriverCliente.Envio
             this.Codigo = 1;
             this.TamanhoCabecalho = BitConverter.GetBytes(Utils.TAMANHO_CABECALHO);
             this.Retorno = retorno;
-            this.Descricao = Encoding.Default.GetBytes(descricao); ;
+            this.Descricao = Encoding.Default.GetBytes(descricao);
             this.TamanhoDescricao = BitConverter.GetBytes(Convert.ToInt16(this.Descricao.Length));
             this.tamanhoPacote = (UInt32)(9 + this.Descricao.Length + (this.TamanhoDescricao.Length + 1));
             this.Tamanho = BitConverter.GetBytes(this.tamanhoPacote);

@@ -38,7 +38,7 @@ namespace CydeVik.DriverCliente.Recepcao
                 byte[] Conteudo = new byte[obj.Conteudo.Length];
                 Array.Copy(obj.Conteudo, Conteudo, obj.Conteudo.Length);
 
-                int status = Convert.ToInt32(DeslocaArrayBytes(ref Conteudo, 1)[0]); ;
+                int status = Convert.ToInt32(DeslocaArrayBytes(ref Conteudo, 1)[0]);
       
                 int dispositivo = BitConverter.ToInt32(DeslocaArrayBytesNumeros(ref Conteudo, 4), 0);
                 
