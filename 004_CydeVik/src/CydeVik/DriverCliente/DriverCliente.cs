@@ -284,7 +284,7 @@ public class DriverCliente
 
 
                 LOGManager.GetInstance()
-                    .GravarLogSenior(msgRespostaSenior.GetType().Name.ToString(), pacote);
+                    .GravarLogSenior(msgRespostaSenior.GetType().Name, pacote);
 
                 Thread.Sleep(1);
                 if (msgRespostaSenior.RespondeMensagemRecebida)
@@ -331,7 +331,7 @@ public class DriverCliente
             // Envia a msg se ela for válida
             if (MsgEnvioSenior.ValidarMensagem(bytesArray))
             {
-                LOGManager.GetInstance().GravarLogSenior(MsgEnvioSenior.GetType().Name.ToString(), bytesArray);
+                LOGManager.GetInstance().GravarLogSenior(MsgEnvioSenior.GetType().Name, bytesArray);
 
                 resultado = Send(bytesArray);
             }
@@ -1050,10 +1050,10 @@ public class DriverCliente
     /// <summary>
     ///     Usado para notificar manager sobre a atualização de alguma foto de pessoa cadastrada no dispositivo
     /// </summary>
-    public void RaiseM05_43AtualizacaoFoto(int disposito, string cpf, string personId, DateTime dataAtualizacaoFoto,
+    public void RaiseM05_43AtualizacaoFoto(int dispositivo, string cpf, string personId, DateTime dataAtualizacaoFoto,
         byte numero)
     {
-        var evento = new FotoAtualizada(disposito, cpf, personId, dataAtualizacaoFoto) { NumeroMensagem = numero };
+        var evento = new FotoAtualizada(dispositivo, cpf, personId, dataAtualizacaoFoto) { NumeroMensagem = numero };
 
         if (OnFotoAtualizada05_43 != null)
             OnFotoAtualizada05_43(this, evento);
@@ -1199,8 +1199,7 @@ public class DriverCliente
         }
         catch (Exception erro)
         {
-            var logManager = LOGManager.GetInstance();
-            logManager.GravaLogException(erro);
+            LOGManager.GetInstance().GravaLogException(erro);
             throw erro;
         }
     }

@@ -125,16 +125,16 @@ namespace CydeVik.DriverCliente.Recepcao
                 dispositivos = new List<DispositivoGerenciador>();
                 byte type = DeslocaArrayBytes(ref Conteudo, 1)[0];
 
-                if (type == 2)
+                if (type == (byte)Utils.Operacao.Excluir)
                 {
-                    var ex = new List<int>();
+                    var dispositivosExcluidos = new List<int>();
                     short qtdp = BitConverter.ToInt16(DeslocaArrayBytesNumeros(ref Conteudo, 2), 0);
                     for (int i = 0; i < qtdp; i++)
                     {
-                        ex.Add(BitConverter.ToInt32(DeslocaArrayBytesNumeros(ref Conteudo, 4), 0));
+                        dispositivosExcluidos.Add(BitConverter.ToInt32(DeslocaArrayBytesNumeros(ref Conteudo, 4), 0));
                         Thread.Sleep(1);
                     }
-                    Driver.RaiseExcluirDispositivosM05_33(obj.Numero, ex);
+                    Driver.RaiseExcluirDispositivosM05_33(obj.Numero, dispositivosExcluidos);
                 }
                 else
                 {
