@@ -2,7 +2,7 @@ namespace CydeVik.Entidades
 {
     public abstract class Dispositivo : TratamentoEntidade
     {
-        public int DeveciId { get; set; }
+        public int DeviceId { get; set; }
 
         public int CodigoGerenciador { get; set; }
 
@@ -15,7 +15,7 @@ namespace CydeVik.Entidades
         /// </summary>
         public void PreencherCabecalho(dynamic cabecalho, ref byte[] array)
         {
-            DeveciId = cabecalho.Codigo;
+            DeviceId = cabecalho.Codigo;
             CodigoGerenciador = cabecalho.CodigoGerenciador;
             Descricao = cabecalho.Descricao;
             Categoria = cabecalho.Categoria;

@@ -31,7 +31,7 @@ namespace CydeVik.Entidades
             int quantMensagens = this.DeslocaArrayBytes(ref array, 1)[0];
             for (int i = 0; i < quantMensagens; i++)
             {
-                MessagemAcesso.Add(new MensagemAcesso(ref array, this.DeveciId));
+                MessagemAcesso.Add(new MensagemAcesso(ref array, this.DeviceId));
             }
         }
     }

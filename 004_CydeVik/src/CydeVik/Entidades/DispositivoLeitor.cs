@@ -219,7 +219,7 @@ namespace CydeVik.Entidades
             int quantPessoas = BitConverter.ToInt32(this.DeslocaArrayBytesNumeros(ref array, 4), 0);
             for (int i = 0; i < quantPessoas; i++)
             {
-                tipoPessoa.Add(new TipoPessoa(ref array, this.DeveciId));
+                tipoPessoa.Add(new TipoPessoa(ref array, this.DeviceId));
             }
             VerificaPlaca = this.DeslocaArrayBytes(ref array, 1)[0] == 1;
         }

@@ -400,7 +400,7 @@ namespace DriverFaceService.Servico.Online
                 var leitorFacial = dispositivoIntegrado.DispositivoFilho.Find(a => a.Categoria == CydeVik.Utils.CategoriaDispositivo.Leitor && (a as DispositivoLeitor).TecnologiaBio == 99);
                 if (leitorFacial != null)
                 {
-                    return leitorFacial.DeveciId;
+                    return leitorFacial.DeviceId;
                 }
                 else
                 {
@@ -409,7 +409,7 @@ namespace DriverFaceService.Servico.Online
                         if (dispositivoIntegrado.DispositivoFilho[i] is CydeVik.Entidades.DispositivoLeitor dispositivoLeitor)
                         {
                             Utils.Logs($"Este dispositivo {dispositivoIntegrado.CodigoGerenciador} não tem leitor biométrico facial cadastrado, e será utilizado outro leitor.", dispositivoIntegrado.NumeroSerial);
-                            return dispositivoIntegrado.DispositivoFilho[i].DeveciId;
+                            return dispositivoIntegrado.DispositivoFilho[i].DeviceId;
                         }
                     }
                     Utils.Logs($"Este dispositivo {dispositivoIntegrado.CodigoGerenciador} não tem leitor cadastrado, e será utilizado outro leitor.", dispositivoIntegrado.NumeroSerial);

@@ -507,7 +507,7 @@ namespace DriverFaceService.Servico.Online
         /// <param name="leitorFacial">Leitor a ser consultado</param>
         private byte proximoNivel(LeitorFacial leitorFacial)
         {
-            DispositivoLeitor disp = (DispositivoLeitor)leitorFacial.DispositivoIntegrado.DispositivoFilho.Find(a => a.DeveciId == leitorFacial.AcessoAtual.idLeitorAcesso);
+            DispositivoLeitor disp = (DispositivoLeitor)leitorFacial.DispositivoIntegrado.DispositivoFilho.Find(a => a.DeviceId == leitorFacial.AcessoAtual.idLeitorAcesso);
             if (disp != null)
             {
                 if ((disp.Direcao == 0) && (leitorFacial.AcessoAtual.NivelPessoa == disp.ProximoNivel))
@@ -528,7 +528,7 @@ namespace DriverFaceService.Servico.Online
         /// <param name="leitorFacial">Leitor a ser consultado</param>
         private byte DefinirDirecao(LeitorFacial leitorFacial)
         {
-            DispositivoLeitor disp = (DispositivoLeitor)leitorFacial.DispositivoIntegrado.DispositivoFilho.Find(a => a.DeveciId == leitorFacial.AcessoAtual.idLeitorAcesso);
+            DispositivoLeitor disp = (DispositivoLeitor)leitorFacial.DispositivoIntegrado.DispositivoFilho.Find(a => a.DeviceId == leitorFacial.AcessoAtual.idLeitorAcesso);
             if (disp != null)
             {
                 if (disp.Direcao == 0)
@@ -777,7 +777,7 @@ namespace DriverFaceService.Servico.Online
                 {
                     Utils.logComunicacao(string.Format("Recebeu inserção do dispositivo: {0}.", device.Descricao));
 
-                    var deviceFacial = GetInstance().Leitores.Find(a => a.Id == device.DeveciId);
+                    var deviceFacial = GetInstance().Leitores.Find(a => a.Id == device.DeviceId);
                     if (deviceFacial != null)
                     {
                         deviceFacial.DispositivoIntegrado = device;
@@ -984,11 +984,11 @@ namespace DriverFaceService.Servico.Online
         {
             foreach (DispositivoGerenciador device in dsps)
             {
-                if (leitoresBase.Find(a => a.Id == device.DeveciId) == null)
+                if (leitoresBase.Find(a => a.Id == device.DeviceId) == null)
                 {
                     LeitorFacial novo = new LeitorFacial
                     {
-                        Id = device.DeveciId,
+                        Id = device.DeviceId,
                         Descricao = device.Descricao,
                         Ip = device.Ip,
                         Gmt = device.Gmt,
@@ -1007,7 +1007,7 @@ namespace DriverFaceService.Servico.Online
         {
             foreach (LeitorFacial leitor in leitoresBase)
             {
-                DispositivoGerenciador device = dsps.Find(a => a.DeveciId == leitor.Id);
+                DispositivoGerenciador device = dsps.Find(a => a.DeviceId == leitor.Id);
                 if (device != null)
                 {
                     leitor.UsuarioAdmin = UsuarioAdmin(device.PropriedadesExtensiveis);
@@ -1059,7 +1059,7 @@ namespace DriverFaceService.Servico.Online
 
         private static void RemoverLeitorNaoConfigurado(List<DispositivoGerenciador> dispositivos, DriverFaceBrimenoSqlite driverFaceBase, List<LeitorFacial> leitoresBase)
         {
-            var idsDispositivos = dispositivos.Select(x => x.DeveciId).ToHashSet();
+            var idsDispositivos = dispositivos.Select(x => x.DeviceId).ToHashSet();
             var leitoresRemover = leitoresBase.Where(x => !idsDispositivos.Contains(x.Id)).ToList();
             foreach (LeitorFacial item in leitoresRemover)
             {

@@ -40,29 +40,29 @@ namespace CydeVik.DriverCliente.Recepcao
 
                     if (dispositivo.Categoria == Utils.CategoriaDispositivo.DispositivoGerenciador)
                     {
-                        if (obj.dispositivos.Find(a => a.DeveciId == dispositivo.DeveciId) == null)
+                        if (obj.dispositivos.Find(a => a.DeviceId == dispositivo.DeviceId) == null)
                         {
                             obj.dispositivos.Add((DispositivoGerenciador)dispositivo);
                         }
                         else
                         {
-                            obj.dispositivos.Remove(obj.dispositivos.Find(a => a.DeveciId == dispositivo.DeveciId));
+                            obj.dispositivos.Remove(obj.dispositivos.Find(a => a.DeviceId == dispositivo.DeviceId));
                             obj.dispositivos.Add((DispositivoGerenciador)dispositivo);
                             
                         }
                     }
                     else
                     {
-                        if (obj.dispositivos.Find(a => a.DeveciId == dispositivo.CodigoGerenciador) != null)
+                        if (obj.dispositivos.Find(a => a.DeviceId == dispositivo.CodigoGerenciador) != null)
                         {
-                            if (obj.dispositivos.Find(a => a.DeveciId == dispositivo.CodigoGerenciador).DispositivoFilho.Find(a => a.DeveciId == dispositivo.DeveciId) == null)
+                            if (obj.dispositivos.Find(a => a.DeviceId == dispositivo.CodigoGerenciador).DispositivoFilho.Find(a => a.DeviceId == dispositivo.DeviceId) == null)
                             {
-                                obj.dispositivos.Find(a => a.DeveciId == dispositivo.CodigoGerenciador).DispositivoFilho.Add(dispositivo);
+                                obj.dispositivos.Find(a => a.DeviceId == dispositivo.CodigoGerenciador).DispositivoFilho.Add(dispositivo);
                             }
                             else
                             {
-                                obj.dispositivos.Find(a => a.DeveciId == dispositivo.CodigoGerenciador).DispositivoFilho.Remove(obj.dispositivos.Find(a => a.DeveciId == dispositivo.CodigoGerenciador).DispositivoFilho.Find(a => a.DeveciId == dispositivo.DeveciId));
-                                obj.dispositivos.Find(a => a.DeveciId == dispositivo.CodigoGerenciador).DispositivoFilho.Add(dispositivo);
+                                obj.dispositivos.Find(a => a.DeviceId == dispositivo.CodigoGerenciador).DispositivoFilho.Remove(obj.dispositivos.Find(a => a.DeviceId == dispositivo.CodigoGerenciador).DispositivoFilho.Find(a => a.DeviceId == dispositivo.DeviceId));
+                                obj.dispositivos.Find(a => a.DeviceId == dispositivo.CodigoGerenciador).DispositivoFilho.Add(dispositivo);
 
                             }
                         }

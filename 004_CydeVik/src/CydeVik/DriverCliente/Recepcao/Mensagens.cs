@@ -310,7 +310,7 @@ namespace CydeVik.DriverCliente.Recepcao
                 }
                 else
                 {
-                    obj.ListaDispositivos.Find(a => a.DeveciId == dev.CodigoGerenciador).DispositivoFilho.Add(dev);
+                    obj.ListaDispositivos.Find(a => a.DeviceId == dev.CodigoGerenciador).DispositivoFilho.Add(dev);
                 }
                 System.Threading.Thread.Sleep(2);
             }
