@@ -33,7 +33,7 @@ public class DriverCliente
     public event EventHandler<AtualizaEmpregado> OnAtualizaEmpregadoM05_31;
     public event EventHandler<AtualizaListaCartoesEmpregado> OnAtualizaListaCartoesEmpregadoM05_32;
     public event EventHandler<AtualizarDispositivo> OnAtualizarDispositivoM05_33;
-    public event EventHandler<ExcluirDispositivo> OnExluirDispositivoM05_33;
+    public event EventHandler<ExcluirDispositivo> OnExcluirDispositivoM05_33;
     public event EventHandler<AtualizaTecnologiaBio> OnAtualizaTecnologiaBioM05_34;
     public event EventHandler<DeleteEmpresa> OnDeleteEmpresaM05_35;
     public event EventHandler<InsereEmpresa> OnInsereEmpresaM05_35;
@@ -563,8 +563,8 @@ public class DriverCliente
     {
         var evento = new ExcluirDispositivo(numero, dispositivos);
 
-        if (OnExluirDispositivoM05_33 != null)
-            OnExluirDispositivoM05_33(this, evento);
+        if (OnExcluirDispositivoM05_33 != null)
+            OnExcluirDispositivoM05_33(this, evento);
         else
             EnviarNack(0, "Comando não implementado no Driver.", numero);
     }

@@ -216,7 +216,7 @@ namespace DriverFaceService.Servico.Online
             manager.DriverCliente.OnCarregarDispositivoR00_04 += DriverCliente_OnCarregarDispositivoR00_04;
             manager.DriverCliente.OnAutenticadoSucessoR01_01 += DriverCliente_OnAutenticadoSucessoR01_01;
             manager.DriverCliente.OnAtualizarDispositivoM05_33 += DriverCliente_OnAtualizarDispositivoM05_33;
-            manager.DriverCliente.OnExluirDispositivoM05_33 += DriverCliente_OnExluirDispositivoM05_33;
+            manager.DriverCliente.OnExcluirDispositivoM05_33 += DriverCliente_OnExcluirDispositivoM05_33;
             manager.DriverCliente.OnAliveM04_06 += DriverCliente_OnAliveM04_06;
             manager.DriverCliente.OnSolicitaDataHoraM04_01 += DriverCliente_OnSolicitaDataHoraM04_01;
             manager.DriverCliente.OnRespostaDataHoraR04_04 += DriverCliente_OnRespostaDataHoraR04_04;
@@ -238,7 +238,7 @@ namespace DriverFaceService.Servico.Online
             manager.createEvent.OnReadUsersRep += LeUsuariosRep;
         }
 
-        private void DriverCliente_OnExluirDispositivoM05_33(object sender, ExcluirDispositivo e)
+        private void DriverCliente_OnExcluirDispositivoM05_33(object sender, ExcluirDispositivo e)
         {
             var sqlite = new DriverFaceBrimenoSqlite();
             foreach (int item in e.Dispositivos)
