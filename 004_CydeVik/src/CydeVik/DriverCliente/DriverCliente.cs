@@ -181,9 +181,7 @@ public class DriverCliente
         {
             if (pacote.Length > 0)
             {
-                var respostaTamanho = new byte[4];
                 var trataBytesPacote = pacote;
-                var recebido44Bytes = new byte[0];
                 //Verificando se o tamanho informado corresponde ao pacote recebido
                 var tamanhoTotalMensagem = BitConverter.ToInt32(DeslocaArrayBytesNumeros(ref trataBytesPacote, 4), 0);
                 if (tamanhoTotalMensagem == pacote.Length)
@@ -212,7 +210,6 @@ public class DriverCliente
         {
             var respostaTamanho = new byte[4];
             var trataBytesPacote = new byte[0];
-            var recebido44Bytes = new byte[0];
 
             do
             {
@@ -252,10 +249,10 @@ public class DriverCliente
     {
         try
         {
-            var thred = new Thread(GerarObjetos);
-            thred.Priority = ThreadPriority.Highest;
-            thred.Start(msg);
-            thred.Join();
+            var thread = new Thread(GerarObjetos);
+            thread.Priority = ThreadPriority.Highest;
+            thread.Start(msg);
+            thread.Join();
         }
         catch (Exception ex)
         {
@@ -506,7 +503,7 @@ public class DriverCliente
     /// </summary>
     public void RaiseR01_01Autenticado(byte numero, List<PropriedadesExtensiveis> propriedades)
     {
-        if (autenticado != true) autenticado = true;
+        autenticado = true;
 
         EnviarPacoteArmazenado();
 
@@ -715,10 +712,10 @@ public class DriverCliente
     /// <summary>
     ///     Responsável por interpretar os pacotes de resposta do concentrador, instrução M05 comando 36.
     /// </summary>
-    public void RaiseM05_36AtualizaInsereBio(byte numero, Boolean operacao, List<PessoasCartaoBio> pessoa,
+    public void RaiseM05_36AtualizaInsereBio(byte numero, Boolean operacao, List<PessoasCartaoBio> pessoas,
         int dispositivo)
     {
-        var evento = new InserirBiometria(numero, pessoa, operacao, dispositivo);
+        var evento = new InserirBiometria(numero, pessoas, operacao, dispositivo);
 
         if (OnInserirBiometriaM05_36 != null)
             OnInserirBiometriaM05_36(this, evento);
@@ -800,7 +797,7 @@ public class DriverCliente
     /// </summary>
     /// <param name="numero">parametro numero da mensagem que originou o disparo</param>
     /// <param name="dispositivo">parametro dispositivo que foi enviado o comando</param>
-    public void RaiseM06_02BloqueioDipositivo(byte numero, int dispositivo)
+    public void RaiseM06_02BloqueioDispositivo(byte numero, int dispositivo)
     {
         var evento = new BloqueiaDispositivo(numero, dispositivo);
 
@@ -815,7 +812,7 @@ public class DriverCliente
     /// </summary>
     /// <param name="numero">parametro numero da mensagem que originou o disparo</param>
     /// <param name="dispositivo">parametro dispositivo que foi enviado o comando</param>
-    public void RaiseM06_03DesbloqueioDipositivo(byte numero, int dispositivo)
+    public void RaiseM06_03DesbloqueioDispositivo(byte numero, int dispositivo)
     {
         var evento = new DesbloqueiaDispositivo(numero, dispositivo);
 

@@ -14,7 +14,7 @@ namespace CydeVik.Entidades
 
         public List<PropriedadesExtensiveis> PropriedadesExtensiveis { get; set; } = new List<PropriedadesExtensiveis>();
 
-        public List<MensagemAcesso> MessagemAcesso { get; set; } = new List<MensagemAcesso>();
+        public List<MensagemAcesso> MensagensAcesso { get; set; } = new List<MensagemAcesso>();
 
         public List<Dispositivo> DispositivoFilho { get; set; } = new List<Dispositivo>();
 
@@ -31,7 +31,7 @@ namespace CydeVik.Entidades
             int quantMensagens = this.DeslocaArrayBytes(ref array, 1)[0];
             for (int i = 0; i < quantMensagens; i++)
             {
-                MessagemAcesso.Add(new MensagemAcesso(ref array, this.DeviceId));
+                MensagensAcesso.Add(new MensagemAcesso(ref array, this.DeviceId));
             }
         }
     }

@@ -2,18 +2,18 @@ namespace CydeVik.Evento
 {
     public class ExcluirFeriados : Evento
     {
-        private int dispositivos;
+        private int dispositivo;
 
-        public int Dispositivos
+        public int Dispositivo
         {
-            get { return dispositivos; }
-            set { dispositivos = value; }
+            get { return dispositivo; }
+            set { dispositivo = value; }
         }
 
-        public ExcluirFeriados(byte numero, int dispositivos)
+        public ExcluirFeriados(byte numero, int dispositivo)
         {
             this.NumeroMensagem = numero;
-            this.dispositivos = dispositivos;
+            this.dispositivo = dispositivo;
         }
     }
 }

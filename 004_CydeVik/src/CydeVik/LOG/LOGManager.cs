@@ -60,7 +60,7 @@ namespace CydeVik.LOG
         }
 
         List<string> listaLogs = new List<string>();
-        DateTime ultimaAtualzacao = System.DateTime.Now;
+        DateTime ultimaAtualizacao = System.DateTime.Now;
         int maximoBytes = 5242880;
         DateTime dataException = System.DateTime.Now;
         DateTime dataGeral = System.DateTime.Now;
@@ -185,10 +185,10 @@ namespace CydeVik.LOG
                 {
                     if (escreveLog != null)
                     {
-                        if (Math.Abs(System.DateTime.Now.Subtract(ultimaAtualzacao).TotalSeconds) > 30)
+                        if (Math.Abs(System.DateTime.Now.Subtract(ultimaAtualizacao).TotalSeconds) > 30)
                         {
                             FecharEscrevedor();
-                            ultimaAtualzacao = System.DateTime.Now;
+                            ultimaAtualizacao = System.DateTime.Now;
                         }
                     }
                 }

@@ -520,7 +520,7 @@ namespace DriverFaceService.Servico.Online
             }
             else
             {
-                var mensagemAcesso = leitor.DispositivoIntegrado.MessagemAcesso.Find(a => a.Evento.Equals(respostaAcesso.SubRetorno));
+                var mensagemAcesso = leitor.DispositivoIntegrado.MensagensAcesso.Find(a => a.Evento.Equals(respostaAcesso.SubRetorno));
                 return mensagemAcesso.Mensagem;
             }
         }

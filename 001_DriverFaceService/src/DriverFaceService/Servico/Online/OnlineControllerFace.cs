@@ -361,11 +361,11 @@ namespace DriverFaceService.Servico.Online
         {
             try
             {
-                var device = Leitores.Find(a => a.Id == e.Dispositivos);
+                var device = Leitores.Find(a => a.Id == e.Dispositivo);
                 if (device != null && device.Cliente?.State == WebSocketState.Open)
                 {
-                    Sistema.ExcluirFeriados(e.Dispositivos);
-                    Utils.logComunicacao($"O dispositivo {e.Dispositivos} excluiu os feriados. Mensagem {e.NumeroMensagem}.");
+                    Sistema.ExcluirFeriados(e.Dispositivo);
+                    Utils.logComunicacao($"O dispositivo {e.Dispositivo} excluiu os feriados. Mensagem {e.NumeroMensagem}.");
                     manager.Processou(e.NumeroMensagem);
                 }
                 else

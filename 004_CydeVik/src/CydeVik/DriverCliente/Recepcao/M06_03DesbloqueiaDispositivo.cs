@@ -35,7 +35,7 @@ namespace CydeVik.DriverCliente.Recepcao
                 System.Array.Copy(msg.Conteudo, byteArray, msg.Conteudo.Length);
                 int Dispositivo = BitConverter.ToInt32(DeslocaArrayBytesNumeros(ref byteArray, 4), 0);
 
-                Driver.RaiseM06_03DesbloqueioDipositivo(Numero,Dispositivo);
+                Driver.RaiseM06_03DesbloqueioDispositivo(Numero,Dispositivo);
 
             }
             catch (Exception ex)
