@@ -28,12 +28,12 @@ namespace CydeVik.Evento
         }
         
 	
-        public AtualizaListaCartoesEmpregado(byte numero, bool atualiza, int dispositivo,List<Empregado> empregado)
+        public AtualizaListaCartoesEmpregado(byte numero, bool sobreescreve, int dispositivo,List<Empregado> listaEmpregado)
         {
             this.NumeroMensagem = numero;
-            this.sobreescreve = atualiza;
+            this.sobreescreve = sobreescreve;
             this.dispositivo = dispositivo;
-            this.listaEmpregado = empregado;            
+            this.listaEmpregado = listaEmpregado;            
         }
 
     }

@@ -15,7 +15,7 @@ namespace CydeVik.DriverCliente.Recepcao
 
         public int dispositivo { get; set; }
         public int qtdFeriados { get; set; }
-        private System.Collections.Generic.List<Feriados> listaCartao = new System.Collections.Generic.List<Feriados>();
+        private System.Collections.Generic.List<Feriados> listaFeriados = new System.Collections.Generic.List<Feriados>();
 
         public override void FormarRetorno()
         {
@@ -55,9 +55,9 @@ namespace CydeVik.DriverCliente.Recepcao
                 {
                     Feriados feriado = new Feriados();
                     feriado.Data =  Utils.ConverterNumeroParaData_s(BitConverter.ToInt64(DeslocaArrayBytesNumeros(ref Conteudo, 8), 0));
-                    obj.listaCartao.Add(feriado);
+                    obj.listaFeriados.Add(feriado);
                 }
-                Driver.RaiseM05_02ListaFeriados(numero, obj.listaCartao, obj.dispositivo);
+                Driver.RaiseM05_02ListaFeriados(numero, obj.listaFeriados, obj.dispositivo);
             }
             catch (Exception e)
             {

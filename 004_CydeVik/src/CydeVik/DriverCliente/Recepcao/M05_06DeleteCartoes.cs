@@ -44,15 +44,15 @@ namespace CydeVik.DriverCliente.Recepcao
                 // Deslocar os 4 bytes dos códigos
                 int dispositivo = BitConverter.ToInt32(DeslocaArrayBytesNumeros(ref Conteudo, 4), 0);
                 int qtdCartao = BitConverter.ToInt32(DeslocaArrayBytesNumeros(ref Conteudo, 4), 0);
-                List<Cartao> cartao = new List<Cartao>();
+                List<Cartao> cartoes = new List<Cartao>();
                 for (int i = 0; i < qtdCartao; i++)
                 {
-                    Cartao cartao1 = new Cartao();
-                    cartao1.NumeroCartao = BitConverter.ToInt64(DeslocaArrayBytesNumeros(ref Conteudo, 8), 0).ToString();
-                    cartao.Add(cartao1);
+                    Cartao cartao = new Cartao();
+                    cartao.NumeroCartao = BitConverter.ToInt64(DeslocaArrayBytesNumeros(ref Conteudo, 8), 0).ToString();
+                    cartoes.Add(cartao);
                 }
 
-                Driver.RaiseM05_06DeleteCartoes(numero,cartao, dispositivo);
+                Driver.RaiseM05_06DeleteCartoes(numero,cartoes, dispositivo);
 
             }
             catch (Exception e)

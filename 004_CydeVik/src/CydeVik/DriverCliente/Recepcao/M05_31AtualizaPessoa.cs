@@ -44,14 +44,14 @@ namespace CydeVik.DriverCliente.Recepcao
                 Array.Copy(obj.Conteudo, Conteudo, obj.Conteudo.Length);
 
                 int dispositivo = BitConverter.ToInt32(DeslocaArrayBytesNumeros(ref Conteudo, 4), 0);
-                int type = Convert.ToInt32(DeslocaArrayBytesNumeros(ref Conteudo, 1)[0]);
+                int operacao = Convert.ToInt32(DeslocaArrayBytesNumeros(ref Conteudo, 1)[0]);
                 Empregado emp = new Entidades.Empregado(ref Conteudo);
                 if(Conteudo.Length >= 23)
                 {
                     emp.CPFResponsavel = System.Text.Encoding.Default.GetString(DeslocaArrayBytes(ref Conteudo, 11));
                     emp.CPFPessoa = System.Text.Encoding.Default.GetString(DeslocaArrayBytes(ref Conteudo, 12));
                 }
-                Driver.RaiseM05_31AtualizaPessoa(numero, dispositivo, emp, type);
+                Driver.RaiseM05_31AtualizaPessoa(numero, dispositivo, emp, operacao);
             }
             catch (Exception e)
             {

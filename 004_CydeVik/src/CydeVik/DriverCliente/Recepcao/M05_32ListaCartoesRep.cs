@@ -45,7 +45,7 @@ namespace CydeVik.DriverCliente.Recepcao
                 byte[] Conteudo = new byte[obj.Conteudo.Length];
                 Array.Copy(obj.Conteudo, Conteudo, obj.Conteudo.Length);
                 List<Empregado> listaEmpRep = new();
-                bool response = Convert.ToBoolean(DeslocaArrayBytesNumeros(ref Conteudo, 1)[0]);
+                bool sobreEscreve = Convert.ToBoolean(DeslocaArrayBytesNumeros(ref Conteudo, 1)[0]);
                 int dispositivo = BitConverter.ToInt32(DeslocaArrayBytesNumeros(ref Conteudo, 4), 0);
                 int tamanhoLista = BitConverter.ToInt32(DeslocaArrayBytesNumeros(ref Conteudo, 4), 0);
                 // Obtendo os primeiros dados 
@@ -82,7 +82,7 @@ namespace CydeVik.DriverCliente.Recepcao
                     } while (processadoraId > 0 && Conteudo.Length > 4);
                 }
        
-                Driver.RaiseM05_32ListaListaCartoesEmpregadoRep(numero, response, dispositivo, listaEmpRep);
+                Driver.RaiseM05_32ListaListaCartoesEmpregadoRep(numero, sobreEscreve, dispositivo, listaEmpRep);
 
             }
             catch (Exception e)

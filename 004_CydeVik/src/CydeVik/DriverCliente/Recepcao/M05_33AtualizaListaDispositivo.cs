@@ -123,9 +123,9 @@ namespace CydeVik.DriverCliente.Recepcao
                 byte[] Conteudo = new byte[obj.Conteudo.Length];
                 Array.Copy(obj.Conteudo, Conteudo, obj.Conteudo.Length);
                 dispositivos = new List<DispositivoGerenciador>();
-                byte type = DeslocaArrayBytes(ref Conteudo, 1)[0];
+                byte operacao = DeslocaArrayBytes(ref Conteudo, 1)[0];
 
-                if (type == (byte)Utils.Operacao.Excluir)
+                if (operacao == (byte)Utils.Operacao.Excluir)
                 {
                     var dispositivosExcluidos = new List<int>();
                     short qtdp = BitConverter.ToInt16(DeslocaArrayBytesNumeros(ref Conteudo, 2), 0);

@@ -40,7 +40,7 @@ namespace CydeVik.DriverCliente.Recepcao
                 byte[] byteArray = new byte[msg.Conteudo.Length];
                 Array.Copy(msg.Conteudo, byteArray, msg.Conteudo.Length);
                 List<Senhas> listaSenhas = new List<Senhas>();
-                bool flag = Convert.ToBoolean(Convert.ToInt32(DeslocaArrayBytesNumeros(ref byteArray, 1)[0]));
+                bool sobreescreve = Convert.ToBoolean(DeslocaArrayBytesNumeros(ref byteArray, 1)[0]);
                 int Dispositivo = BitConverter.ToInt32(DeslocaArrayBytesNumeros(ref byteArray, 4), 0);
 
                 int totalSenhas = BitConverter.ToInt32(DeslocaArrayBytesNumeros(ref byteArray, 4), 0);
@@ -49,7 +49,7 @@ namespace CydeVik.DriverCliente.Recepcao
                 {
                     listaSenhas.Add(new Senhas(ref byteArray));
                 }
-                Driver.RaiseM05_39Senhas(Numero, listaSenhas, Dispositivo,flag);
+                Driver.RaiseM05_39Senhas(Numero, listaSenhas, Dispositivo,sobreescreve);
 
             }
             catch (Exception ex)
