@@ -19,7 +19,7 @@ namespace DriverFaceService.Facial.WebSocket
         private static readonly object _lock = new object();
         public string Ip { get; set; }
         public string equipamento { get; set; }
-        public ServiceEventos svRetorno;
+        public ServiceEventos serviceEventos;
         private ServiceComando serviceComando;
         private ServiceRetorno serviceRetorno;
         private bool aceitaConexao;
@@ -31,9 +31,9 @@ namespace DriverFaceService.Facial.WebSocket
         {
             equipamento = "";
             this.aceitaConexao = aceitaConexao;
-            svRetorno = eventos;
-            serviceComando = new ServiceComando(this,svRetorno);
-            serviceRetorno = new ServiceRetorno(this, svRetorno);
+            serviceEventos = eventos;
+            serviceComando = new ServiceComando(this,serviceEventos);
+            serviceRetorno = new ServiceRetorno(this, serviceEventos);
             IniciarMensagemEntrada();
         }
 
@@ -53,7 +53,7 @@ namespace DriverFaceService.Facial.WebSocket
             }
             catch (Exception error)
             {
-                svRetorno.NotificarErro(false, this);
+                serviceEventos.NotificarErro(false, this);
                 Utils.Erro("tratarRetorno: " + error.Message, "Geral");
                 Utils.Erro(error.StackTrace, "Geral");
                 FecharConexaoLeitor();
@@ -94,7 +94,7 @@ namespace DriverFaceService.Facial.WebSocket
                 }
                 catch (Exception error)
                 {
-                    svRetorno.NotificarErro(false, this);
+                    serviceEventos.NotificarErro(false, this);
                     Utils.Erro("OnMessage: " + error.Message, "Geral");
                     Utils.Erro(error.StackTrace, "Geral");
                     FecharConexaoLeitor();
@@ -111,7 +111,7 @@ namespace DriverFaceService.Facial.WebSocket
             {
                 if (aceitaConexao)
                 {
-                    svRetorno.NotificarStatusEquipamento(true, this);
+                    serviceEventos.NotificarStatusEquipamento(true, this);
                     IgnoreExtensions = true;
                     Ip = Context.UserEndPoint.Address.ToString();
                 }
@@ -128,7 +128,7 @@ namespace DriverFaceService.Facial.WebSocket
         {
             try
             {
-                svRetorno.NotificarErro(false, this);
+                serviceEventos.NotificarErro(false, this);
             }
             catch (Exception error)
             {
@@ -151,7 +151,7 @@ namespace DriverFaceService.Facial.WebSocket
             }
             catch (Exception error)
             {
-                svRetorno.NotificarErro(false, this);
+                serviceEventos.NotificarErro(false, this);
                 Utils.Erro("Erro em enviar comando: " + error.Message, "Geral");
                 Utils.Erro(error.StackTrace, "Geral");
                 FecharConexaoLeitor();
@@ -176,7 +176,7 @@ namespace DriverFaceService.Facial.WebSocket
             }
             catch (Exception error)
             {
-                svRetorno.NotificarErro(false, this);
+                serviceEventos.NotificarErro(false, this);
                 Utils.Erro("Erro em enviar comando: " + error.Message, "Geral");
                 Utils.Erro(error.StackTrace, "Geral");
                 FecharConexaoLeitor();
@@ -202,7 +202,7 @@ namespace DriverFaceService.Facial.WebSocket
             }
             catch (Exception error)
             {
-                svRetorno.NotificarErro(false, this);
+                serviceEventos.NotificarErro(false, this);
                 Utils.Erro("Erro em enviar comando: " + error.Message, "Geral");
                 Utils.Erro(error.StackTrace, "Geral");
                 FecharConexaoLeitor();
@@ -224,7 +224,7 @@ namespace DriverFaceService.Facial.WebSocket
             }
             catch (Exception error)
             {
-                svRetorno.NotificarErro(false, this);
+                serviceEventos.NotificarErro(false, this);
                 Utils.Erro("Erro em enviar comando: " + error.Message, "Geral");
                 Utils.Erro(error.StackTrace, "Geral");
                 FecharConexaoLeitor();
@@ -244,7 +244,7 @@ namespace DriverFaceService.Facial.WebSocket
             }
             catch (Exception error)
             {
-                svRetorno.NotificarErro(false, this);
+                serviceEventos.NotificarErro(false, this);
                 Utils.Erro("Erro em enviar comando: " + error.Message, "Geral");
                 Utils.Erro(error.StackTrace, "Geral");
                 FecharConexaoLeitor();

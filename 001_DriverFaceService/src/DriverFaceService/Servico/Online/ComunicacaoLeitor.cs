@@ -282,22 +282,22 @@ namespace DriverFaceService.Servico.Online
         {
             try
             {
-                var svRet = new Facial.WebSocket.ServiceEventos();
-                svRet.OnNotificarLeitorConectado += OnLeitorConectado;
-                svRet.OnNotificarRegistroAcesso += Leitor_VerificarAcesso;
-                svRet.OnNotificarCadastroUsuario += OnCadastroUsuario;
-                svRet.OnNotificaListaRetorno += OnTratalistaRetorno;
-                svRet.OnNotificaReceberCapacidadeLeitor += OnReceberCapacidadeLeitor;
-                svRet.OnNotificarReceberUsuarioLeitor += OnUsuarioRecebidoLeitor;
-                svRet.OnNotificarExcluirUsuario += OnNotificarExcluirFuncionario;
-                svRet.OnExcluirTodos += OnExcluirTodos;
-                svRet.OnNotificarRetornoUsuario += OnRetornoUsuario;
-                svRet.OnNotificarRetornoNovoUsuario += OnRetornoNovoUsuario;
-                svRet.OnNotificarReceberFoto += OnReceberUsuarioFoto;
-                svRet.OnNotificarErro += SvRet_OnNotificarErro;
+                var serviceEventos = new Facial.WebSocket.ServiceEventos();
+                serviceEventos.OnNotificarLeitorConectado += OnLeitorConectado;
+                serviceEventos.OnNotificarRegistroAcesso += Leitor_VerificarAcesso;
+                serviceEventos.OnNotificarCadastroUsuario += OnCadastroUsuario;
+                serviceEventos.OnNotificaListaRetorno += OnTratalistaRetorno;
+                serviceEventos.OnNotificaReceberCapacidadeLeitor += OnReceberCapacidadeLeitor;
+                serviceEventos.OnNotificarReceberUsuarioLeitor += OnUsuarioRecebidoLeitor;
+                serviceEventos.OnNotificarExcluirUsuario += OnNotificarExcluirFuncionario;
+                serviceEventos.OnExcluirTodos += OnExcluirTodos;
+                serviceEventos.OnNotificarRetornoUsuario += OnRetornoUsuario;
+                serviceEventos.OnNotificarRetornoNovoUsuario += OnRetornoNovoUsuario;
+                serviceEventos.OnNotificarReceberFoto += OnReceberUsuarioFoto;
+                serviceEventos.OnNotificarErro += ServiceEventos_OnNotificarErro;
 
                 wssv = new WebSocketServer(porta);
-                wssv.AddWebSocketService("/pub/chat", () => new Facial.WebSocket.Mensagem(svRet, aceitaConexao));
+                wssv.AddWebSocketService("/pub/chat", () => new Facial.WebSocket.Mensagem(serviceEventos, aceitaConexao));
                 wssv.Stop();
                 Thread.Sleep(30);
                 wssv.WebSocketServices.WaitTime = new TimeSpan(0, 0, 30);
@@ -310,12 +310,12 @@ namespace DriverFaceService.Servico.Online
             }
         }
 
-        private void SvRet_OnCloseConection(object sender, Facial.WebSocket.Eventos.NotificarStatusEquipamentoEventArgs e)
+        private void ServiceEventos_OnCloseConnection(object sender, Facial.WebSocket.Eventos.NotificarStatusEquipamentoEventArgs e)
         {
 
         }
 
-        private void SvRet_OnNotificarStatusEquipamento(object sender, Facial.WebSocket.Eventos.NotificarStatusEquipamentoEventArgs e)
+        private void ServiceEventos_OnNotificarStatusEquipamento(object sender, Facial.WebSocket.Eventos.NotificarStatusEquipamentoEventArgs e)
         {
             try
             {
@@ -719,7 +719,7 @@ namespace DriverFaceService.Servico.Online
             return false;
         }
 
-        private void SvRet_OnNotificarErro(object sender, Facial.WebSocket.Eventos.NotificarErro e)
+        private void ServiceEventos_OnNotificarErro(object sender, Facial.WebSocket.Eventos.NotificarErro e)
         {
             string enderecoIP = e.Conexao.Ip;
             var leitor = OnlineControllerFace.GetInstance().Leitores.Find(a => a.Ip.Equals(enderecoIP, StringComparison.CurrentCultureIgnoreCase));
