@@ -343,13 +343,12 @@ namespace DriverFaceService.Servico.Online
 
                 if (leitor != null)
                 {
-                    var autenticacaoEquipamento = leitor?.DispositivoIntegrado?.PropriedadesExtensiveis?.Find(a => a.Identificacao.ToUpper().Equals("TIPO"));
+                    var tipoEquipamento = leitor?.DispositivoIntegrado?.PropriedadesExtensiveis?.Find(a => a.Identificacao.ToUpper().Equals("TIPO"));
 
-                    if (autenticacaoEquipamento != null)
+                    if (tipoEquipamento != null)
                     {
-                        if (autenticacaoEquipamento.Valor.Equals("7") || autenticacaoEquipamento.Valor.Equals("8"))
+                        if (tipoEquipamento.Valor.Equals("7") || tipoEquipamento.Valor.Equals("8"))
                         {
-                            List<CydeVik.Entidades.NotificacaoAcesso> faceAReconciliar = new List<CydeVik.Entidades.NotificacaoAcesso>();
                             foreach (DriverFaceService.Provedor.Entidade.LogRecord acesso in e.AcessoLeitor.record)
                             {
                                 long cartao = acesso.enrollid;
@@ -569,7 +568,7 @@ namespace DriverFaceService.Servico.Online
                 return;
             }
             var face = new FacesEquipamento();
-            List<FacesEquipamento> lista = new List<FacesEquipamento>() { face.Prepare(e.retornoUsuario, leitor) };
+            face.Prepare(e.retornoUsuario, leitor);
             ExecutarComando(leitor);
         }
 
@@ -958,7 +957,6 @@ namespace DriverFaceService.Servico.Online
                         usuarioRecebido.Cartao = Utils.ConvertWg10toWg26(user.cartao);
                     }
 
-                    List<FacesEquipamento> lista = new List<FacesEquipamento>() { usuarioRecebido };
                     ProcessosPendentes processo = new ProcessosPendentes() { Status = (int)Provedor.Enumeradores.StatusProcesso.criado, IdLeitorFacial = leitor.Id, IdTipoManutencao = (int)Provedor.Constantes.TipoManutencao.ReceberFaces, delay = 1, SegundosMaximoEspera = 4000 };
                     leitor.ProcessoAtual = processo;
 
@@ -981,7 +979,7 @@ namespace DriverFaceService.Servico.Online
                         {
                             if (item.IdUsuario == user.id)
                             {
-                                item.Cartao = Utils.ConvertWg10toWg26(user.cartao.ToString());
+                                item.Cartao = Utils.ConvertWg10toWg26(user.cartao);
                             }
                         }
                     }
