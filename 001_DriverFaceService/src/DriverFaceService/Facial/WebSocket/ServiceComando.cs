@@ -13,7 +13,7 @@ namespace DriverFaceService.Facial.WebSocket
     public class ServiceComando
     {
         private Dictionary<string, Action<JObject>> mensagemComando { get; set; }
-        private Dictionary<string, Action<JObject>> TiposSendLogBackupnum { get; set; }
+        private Dictionary<string, Action<JObject>> TiposSendUserBackupnum { get; set; }
 
         private Mensagem mensagem;
         private ServiceEventos retorno;
@@ -22,7 +22,7 @@ namespace DriverFaceService.Facial.WebSocket
             this.retorno = retorno;
             this.mensagem = mensagem;
             IniciarMensagemComando();
-            IniciarTiposSendLogBackupnum();
+            IniciarTiposSendUserBackupnum();
         }
 
         public void ValidarComando(JObject json)
@@ -39,9 +39,9 @@ namespace DriverFaceService.Facial.WebSocket
             };
         }
 
-        private void IniciarTiposSendLogBackupnum()
+        private void IniciarTiposSendUserBackupnum()
         {
-            TiposSendLogBackupnum = new Dictionary<string, Action<JObject>> {
+            TiposSendUserBackupnum = new Dictionary<string, Action<JObject>> {
                 { "50", ProcessarSendUserFoto },
                 { "11", ProcessarSendUserCartao },
                 { "10", ProcessarSendUserSenha },
@@ -65,7 +65,7 @@ namespace DriverFaceService.Facial.WebSocket
 
         private void ProcessarSendUser(JObject json)
         {            
-            TiposSendLogBackupnum[json["backupnum"].ToString()].Invoke(json);
+            TiposSendUserBackupnum[json["backupnum"].ToString()].Invoke(json);
             mensagem.ResponderComandoOK("senduser");
         }
 

@@ -210,7 +210,7 @@ namespace DriverFaceService.Servico.Online
         #region Eventos do Driver
         public void IniciaEventosDriver()
         {
-            manager.DriverCliente.OnFotoAtualizada05_43 += DriverCliente_OnFotoAtualizada05_43; ;
+            manager.DriverCliente.OnFotoAtualizada05_43 += DriverCliente_OnFotoAtualizada05_43;
             manager.DriverCliente.OnNotificarSincronizacao05_44 += DriverCliente_OnNotificarSincronizacao05_44;
             manager.DriverCliente.OnAckR00_00 += DriverCliente_OnAckR00_00;
             manager.DriverCliente.OnCarregarDispositivoR00_04 += DriverCliente_OnCarregarDispositivoR00_04;
