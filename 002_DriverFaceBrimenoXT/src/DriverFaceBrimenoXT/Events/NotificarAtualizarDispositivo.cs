@@ -5,11 +5,11 @@ namespace DriverFaceBrimenoXT.Events
 {
     public class NotificarAtualizarDispositivo : EventArgs
     {
-        public List<DispositivoGerenciador> dispositivo {  get; set; }
+        public List<DispositivoGerenciador> dispositivos {  get; set; }
 
-        public NotificarAtualizarDispositivo(List<DispositivoGerenciador> dsp)
+        public NotificarAtualizarDispositivo(List<DispositivoGerenciador> dispositivos)
         {
-            this.dispositivo = dsp;
+            this.dispositivos = dispositivos;
         }
     }
 }
