@@ -17,13 +17,14 @@ public sealed class Execucao : IDisposable
     public readonly Processo Senior;
     public Processo Servico;
     public Processo Leitor;
-    public readonly int PortaLeitor = PortaLivre();
+    public readonly int PortaLeitor;
 
     public Execucao(bool iniciarServico = true)
     {
         Directory.CreateDirectory(Pasta);
         Senior = new Processo(Saida("stubs/SeniorStandIn", "SeniorStandIn"), "--porta 0 --porta-http 0");
         var pronto = Regex.Match(Senior.Esperar("SeniorStandIn pronto"), @"tcp 127\.0\.0\.1:(\d+) http http://127\.0\.0\.1:(\d+)/");
+        PortaLeitor = PortaLivre(); // depois das portas do Senior, que assim não podem ser a mesma
         File.WriteAllText(Pasta + "registro.txt", string.Join("\n",
             @"[HKEY_LOCAL_MACHINE\Software\Brimeno\DriverFacialBrimenoXT]",
             "Projeto=1", "CaminhoInstalacao=" + Pasta, "IpServidorSenior=127.0.0.1",

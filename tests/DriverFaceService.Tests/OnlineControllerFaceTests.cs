@@ -101,11 +101,11 @@ namespace DriverFaceService.Tests
                     conexao.Open();
                     new SQLiteCommand(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "DB/DriverFaceBrimeno.sql")), conexao).ExecuteNonQuery();
                 }
+                Senior = new SeniorTeste(); // antes da porta dos leitores, que assim não pode ser a mesma
                 var livre = new TcpListener(IPAddress.Loopback, 0);
                 livre.Start();
                 PortaLeitor = ((IPEndPoint)livre.LocalEndpoint).Port;
                 livre.Stop();
-                Senior = new SeniorTeste();
                 File.WriteAllText(Caminho + "certificado.txt", "CERTIFICADO-TESTE");
                 File.WriteAllText(Caminho + "registro.txt", "[HKEY_LOCAL_MACHINE\\Software\\Brimeno\\DriverFacialBrimenoXT]\n" +
                     $"Projeto=1\nCaminhoInstalacao={Caminho}\nIpServidorSenior=127.0.0.1\nPortaServidorSenior={Senior.Porta}\n" +
