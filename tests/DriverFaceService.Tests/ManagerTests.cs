@@ -13,7 +13,7 @@ namespace DriverFaceService.Tests
         public void Dispose()
         {
             Environment.SetEnvironmentVariable("REGISTRO_BRIMENO", anterior);
-            Directory.Delete(pasta, true);
+            try { Directory.Delete(pasta, true); } catch (IOException) { } // o driver ainda pode estar gravando seus logs ali
         }
 
         [Fact]
