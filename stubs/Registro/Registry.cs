@@ -13,7 +13,7 @@ namespace Microsoft.Win32
         }
     }
 
-    internal class RegistryKey
+    internal class RegistryKey : IDisposable
     {
         private readonly string nome;
 
@@ -31,6 +31,11 @@ namespace Microsoft.Win32
                     return new RegistryKey(caminho);
             }
             return null;
+        }
+
+        /// <summary>Nada a liberar: a chave é só o seu nome.</summary>
+        public void Dispose()
+        {
         }
 
         public object GetValue(string name)

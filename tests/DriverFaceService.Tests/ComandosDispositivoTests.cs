@@ -55,14 +55,25 @@ public class ComandosDispositivoTests
         e.Senior.Esperar("<- M00_00Ack n=1 ");
         e.Leitor.Esperar(@"<- \{""cmd"":""opendoor""", 5);
         e.Leitor.Esperar(@"<- \{""cmd"":""opendoor""", 5);
+        e.Senior.Digitar("emergencia 1");
+        e.Senior.Esperar("<- M00_00Ack n=2 ");
         e.Senior.Digitar("fimemergencia 1");
         e.Leitor.Esperar(@"<- \{""cmd"":""setdevinfo"",""server_verify"":2");
-        e.Senior.Esperar("<- M00_00Ack n=2 ");
+        e.Senior.Esperar("<- M00_00Ack n=3 ");
         Thread.Sleep(1500);
         Assert.False(e.Leitor.Houve("opendoor"), "a porta continuou abrindo depois do fim da emergência");
+        // ativada de novo, abre no ritmo de um só temporizador (1,3 s), e não também no das ativações anteriores
+        e.Senior.Digitar("emergencia 1");
+        e.Senior.Esperar("<- M00_00Ack n=4 ");
+        Thread.Sleep(2800);
+        Assert.InRange(e.Leitor.Quantas(@"<- \{""cmd"":""opendoor"""), 1, 5);
+        e.Senior.Digitar("fimemergencia 1");
+        e.Leitor.Esperar(@"<- \{""cmd"":""setdevinfo"",""server_verify"":2");
+        e.Senior.Esperar("<- M00_00Ack n=5 ");
+        Thread.Sleep(1500);
         e.Senior.Digitar("libera 1");
         e.Leitor.Esperar(@"<- \{""cmd"":""opendoor""");
-        e.Senior.Esperar("<- M00_00Ack n=3 ");
+        e.Senior.Esperar("<- M00_00Ack n=6 ");
     }
 
     [Fact]
@@ -78,12 +89,14 @@ public class ComandosDispositivoTests
     }
 
     [Fact]
-    public void StatusTrazSerialFirmwareECapacidadesDoLeitor()
+    public void StatusTrazSerialFirmwareECapacidadesDoLeitor_NackParaLeitorDesconectado()
     {
         using var e = new Execucao();
+        e.Senior.Digitar("status 1");
+        e.Senior.Esperar("<- M00_01Nack n=1 descricao=Equipamento não conectado");
         Conectar(e, "SERIE09");
         e.Senior.Digitar("status 1");
-        e.Senior.Esperar(@"<- R06_01StatusDispositivo n=1 status=\[Numero de serie: SERIE09; Versao Firmware: LeitorFacialStandIn 1\.0; Capacidade de usuarios: 1000; Capacidade de faces: 1000\]");
+        e.Senior.Esperar(@"<- R06_01StatusDispositivo n=2 status=\[Numero de serie: SERIE09; Versao Firmware: LeitorFacialStandIn 1\.0; Capacidade de usuarios: 1000; Capacidade de faces: 1000\]");
     }
 
     [Fact]
@@ -108,19 +121,27 @@ public class ComandosDispositivoTests
     public void ListaDeDispositivosAtualizaIncluiEExcluiLeitores()
     {
         using var e = new Execucao();
+        // excluído sem estar conectado: sai também da lista do serviço, e o Senior recebe o Ack
+        e.Senior.Digitar("excluidispositivos 1");
+        e.Senior.Esperar("<- M00_00Ack n=1 ");
+        e.Senior.Digitar("bloqueia 1");
+        e.Senior.Esperar("<- M00_01Nack n=2 descricao=Equipamento não encontrado no Driver");
+        e.Senior.Digitar("dispositivos 1");
+        e.Senior.Esperar("<- M00_00Ack n=3 ");
         Conectar(e);
         e.Senior.Digitar("dispositivos 1");
-        var quadro = Regex.Match(e.Senior.Esperar("-> M05_33AtualizaListaDispositivo n=1 "), "[0-9A-F]+$").Value;
-        e.Senior.Esperar("<- M00_00Ack n=1 ");
+        var quadro = Regex.Match(e.Senior.Esperar("-> M05_33AtualizaListaDispositivo n=4 "), "[0-9A-F]+$").Value;
+        e.Senior.Esperar("<- M00_00Ack n=4 ");
         // o mesmo quadro com o GMT do dispositivo 1 (-180, logo depois do IP 127.0.0.1) trocado por 60
         e.Senior.Digitar("hex " + quadro.Replace("2E31FF4C", "2E31003C"));
-        e.Senior.Esperar("<- M00_00Ack n=1 ");
+        e.Senior.Esperar("<- M00_00Ack n=4 ");
         Assert.Equal(1, Contar(e, "SELECT COUNT(*) FROM LeitorFacial WHERE IdLeitorFacial = 1 AND Gmt = 60"));
         e.Senior.Digitar("excluidispositivos 1");
         e.Leitor.Esperar("Desconectado do driver");
+        e.Senior.Esperar("<- M00_00Ack n=5 ");
         Assert.Equal(0, Contar(e, "SELECT COUNT(*) FROM LeitorFacial"));
         e.Senior.Digitar("dispositivos 1");
-        e.Senior.Esperar("<- M00_00Ack n=3 ");
+        e.Senior.Esperar("<- M00_00Ack n=6 ");
         Assert.Equal(1, Contar(e, "SELECT COUNT(*) FROM LeitorFacial WHERE IdLeitorFacial = 1 AND Gmt = -180"));
     }
 

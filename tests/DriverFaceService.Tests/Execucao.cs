@@ -19,10 +19,10 @@ public sealed class Execucao : IDisposable
     public Processo Leitor;
     public readonly int PortaLeitor;
 
-    public Execucao(bool iniciarServico = true)
+    public Execucao(bool iniciarServico = true, string argumentosSenior = "")
     {
         Directory.CreateDirectory(Pasta);
-        Senior = new Processo(Saida("stubs/SeniorStandIn", "SeniorStandIn"), "--porta 0 --porta-http 0");
+        Senior = new Processo(Saida("stubs/SeniorStandIn", "SeniorStandIn"), "--porta 0 --porta-http 0 " + argumentosSenior);
         var pronto = Regex.Match(Senior.Esperar("SeniorStandIn pronto"), @"tcp 127\.0\.0\.1:(\d+) http http://127\.0\.0\.1:(\d+)/");
         PortaLeitor = PortaLivre(); // depois das portas do Senior, que assim não podem ser a mesma
         File.WriteAllText(Pasta + "registro.txt", string.Join("\n",
@@ -152,6 +152,12 @@ public sealed class Processo : IDisposable
     public bool Houve(string padrao)
     {
         lock (linhas) return linhas.Skip(lidas).Any(l => Regex.IsMatch(l, padrao));
+    }
+
+    /// <summary>Quantas linhas depois da última esperada casam com o padrão, sem esperar.</summary>
+    public int Quantas(string padrao)
+    {
+        lock (linhas) return linhas.Skip(lidas).Count(l => Regex.IsMatch(l, padrao));
     }
 
     public void Dispose()

@@ -31,4 +31,32 @@ public class SessaoLeitorTests
         e.Leitor.Digitar("sair");
         e.Senior.Esperar(@"<- M03_04NotificaEvento .*dispositivo=1 .*tipoEvento=3");
     }
+
+    [Fact]
+    public void RetDesconhecidoNaoDerrubaOLeitor_SendUserDeCartaoIlegivelNaoRecebeOk()
+    {
+        using var e = new Execucao();
+        var recebidas = new System.Collections.Concurrent.BlockingCollection<string>();
+        using var leitor = new WebSocketSharp.WebSocket($"ws://127.0.0.1:{e.PortaLeitor}/pub/chat");
+        leitor.OnMessage += (_, m) => recebidas.Add(m.Data);
+        leitor.Connect();
+        leitor.Send(@"{""cmd"":""reg"",""sn"":""LEITOR01"",""devinfo"":{""firmware"":""1.0""}}");
+        e.Senior.Esperar(@"<- M03_04NotificaEvento .*dispositivo=1 .*tipoEvento=2");
+
+        leitor.Send(@"{""ret"":""comandonovo"",""result"":true}");
+        leitor.Send(@"{""cmd"":""senduser"",""enrollid"":1001,""name"":""Ana"",""backupnum"":11,""record"":8106606}");
+        Assert.True(SendUserOk(recebidas), "o leitor caiu com o ret desconhecido");
+
+        // enrollid como texto: o cartão não é lido, e o leitor não recebe a confirmação
+        leitor.Send(@"{""cmd"":""senduser"",""enrollid"":""1002"",""name"":""Bia"",""backupnum"":11,""record"":8106607}");
+        e.Senior.Esperar(@"<- M03_04NotificaEvento .*dispositivo=1 .*tipoEvento=3");
+        Assert.False(SendUserOk(recebidas), "o cartão perdido foi confirmado ao leitor");
+    }
+
+    private static bool SendUserOk(System.Collections.Concurrent.BlockingCollection<string> recebidas)
+    {
+        while (recebidas.TryTake(out var mensagem, 3000))
+            if (mensagem.StartsWith(@"{""ret"":""senduser"",""result"":true")) return true;
+        return false;
+    }
 }

@@ -22,7 +22,10 @@ namespace DriverFaceService.DA
 
         protected DbDataReader ExecuteReader(string query, List<DbParameter> parametros = null)
         {
-            return Comando(query, parametros).ExecuteReader();
+            using (DbCommand comando = Comando(query, parametros))
+            {
+                return comando.ExecuteReader();
+            }
         }
 
         protected int ExecuteNonQuery(string query, List<DbParameter> parametros = null)

@@ -41,7 +41,7 @@ namespace DriverFaceService.Servico
         public static string ConvertWg10toWg26(string cartao)
         {
             string cartaoHex;
-            cartaoHex = Int32.Parse(cartao).ToString("x").PadLeft(8, '0');
+            cartaoHex = Int64.Parse(cartao).ToString("x").PadLeft(8, '0');
             return Convert.ToInt32(cartaoHex.Substring(2, 2), 16).ToString().PadLeft(3, '0') + Convert.ToInt32(cartaoHex.Substring(4), 16).ToString().PadLeft(5, '0');
         }
 
@@ -71,7 +71,7 @@ namespace DriverFaceService.Servico
 
         public static void Erro(Exception erro, string NumSerie = "")
         {
-            Erro(erro.Message + "/n" + erro.StackTrace);
+            Erro(erro.Message + "\n" + erro.StackTrace);
         }
 
         /// <summary>
@@ -155,11 +155,11 @@ namespace DriverFaceService.Servico
         {
             try
             {
-                RegistryKey root = Registry.LocalMachine.OpenSubKey("Software", true);
-                root = root.OpenSubKey("Brimeno", true);
-                if (root != null)
+                using RegistryKey software = Registry.LocalMachine.OpenSubKey("Software", true);
+                using RegistryKey empresa = software.OpenSubKey("Brimeno", true);
+                if (empresa != null)
                 {
-                    root = root.OpenSubKey(NomeSistema, true);
+                    using RegistryKey root = empresa.OpenSubKey(NomeSistema, true);
                     if (root != null)
                     {
                         return root.GetValue("CaminhoInstalacao").ToString() + "\\Log\\";
@@ -246,10 +246,10 @@ namespace DriverFaceService.Servico
             {
                 using (HttpClient client = new HttpClient())
                 {
-                    var stream = client.GetStreamAsync(imageUrl);
+                    using var stream = await client.GetStreamAsync(imageUrl);
                     using (MemoryStream memoryStream = new MemoryStream())
                     {
-                        await stream.GetAwaiter().GetResult().CopyToAsync(memoryStream);
+                        await stream.CopyToAsync(memoryStream);
                         return memoryStream.ToArray();
                     }
                 }
@@ -322,7 +322,7 @@ namespace DriverFaceService.Servico
             using (MemoryStream ms = new MemoryStream())
             {
                 // Define o codec e a qualidade da compressão
-                EncoderParameters encoderParameters = new EncoderParameters(1);
+                using EncoderParameters encoderParameters = new EncoderParameters(1);
                 encoderParameters.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, qualidade);
 
                 // Obtém o codec apropriado para o formato da imagem
@@ -340,6 +340,7 @@ namespace DriverFaceService.Servico
         // NAO REMOVER. ELA É USADA NO SALVAR O LOG!!
         internal static void logComunicacao(string mensagem)
         {
+            mutexErro.WaitOne();
             StreamWriter streamWritter = null;
             try
             {
@@ -360,6 +361,7 @@ namespace DriverFaceService.Servico
                 {
                     streamWritter.Close();
                 }
+                mutexErro.ReleaseMutex();
             }
         }
 

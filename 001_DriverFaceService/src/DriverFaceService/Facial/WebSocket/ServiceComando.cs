@@ -141,6 +141,7 @@ namespace DriverFaceService.Facial.WebSocket
             catch (Exception error)
             {
                 Utils.Erro(error, "");
+                throw;
             }
         }
     }

@@ -48,7 +48,7 @@ namespace DriverFaceService.Facial.WebSocket
         }
         public void ValidarComando(JObject json)
         {
-            TiposRetorno[json["ret"].ToString()]?.Invoke(json);
+            TiposRetorno.GetValueOrDefault(json["ret"].ToString())?.Invoke(json);
         }
         public ServiceRetorno(Mensagem msg,ServiceEventos ret)
         {

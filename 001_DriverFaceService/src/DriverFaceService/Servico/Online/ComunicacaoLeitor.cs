@@ -644,7 +644,8 @@ namespace DriverFaceService.Servico.Online
                 OnlineControllerFace.GetInstance().manager.NotificarEvento(leitor.Id, leitor.Gmt, (byte)Provedor.Constantes.EventosFuncionamento.Online);
                 OnlineControllerFace.GetInstance().ConfigurarEquipamento(leitor);
                 Thread.Sleep(200);
-                leitor.lstComandosCadastro.AddRange(GerarComandosCadastro(new DriverFaceService.DA.DriverFaceBrimenoSqlite().ListarComandosCadastros(leitor.Id)));
+                if (leitor.lstComandosCadastro.Count == 0)
+                    leitor.lstComandosCadastro.AddRange(GerarComandosCadastro(new DriverFaceService.DA.DriverFaceBrimenoSqlite().ListarComandosCadastros(leitor.Id)));
                 EnviarComandoCadastro(leitor);
             }
             else
@@ -972,7 +973,7 @@ namespace DriverFaceService.Servico.Online
             {
                 if (user.cartao != null)
                 {
-                    if (int.Parse(user.cartao) > 0)
+                    if (long.Parse(user.cartao) > 0)
                     {
                         cartaoRecebidos++;
                         foreach (FacesEquipamento item in lstFacesEquipamento)

@@ -245,12 +245,14 @@ namespace DriverFaceService.Servico.Online
             {
                 sqlite.DeletaLeitor(item);
                 var leitorExcluido = GetInstance().Leitores.FirstOrDefault(x => x.Id == item);
-                if (leitorExcluido != null && leitorExcluido.Cliente != null && leitorExcluido.Cliente.State == WebSocketState.Open)
+                if (leitorExcluido != null)
                 {
                     GetInstance().Leitores.Remove(leitorExcluido);
-                    leitorExcluido.Cliente.FecharConexaoLeitor();
+                    if (leitorExcluido.Cliente != null && leitorExcluido.Cliente.State == WebSocketState.Open)
+                        leitorExcluido.Cliente.FecharConexaoLeitor();
                 }
             }
+            manager.Processou(e.NumeroMensagem);
         }
 
         private void DriverCliente_OnDesativaEmergenciaM06_05(object sender, DesativaEmergencia e)
@@ -314,6 +316,7 @@ namespace DriverFaceService.Servico.Online
                     var resposta = ComunicacaoLeitorFacial.LiberarAcesso(leitor);
                     Utils.Logs($"Leitor [{leitor.Id}: {leitor.NumeroSerial}] Acesso liberado via software", leitor.NumeroSerial);
                     leitor.EstadoEmergencia = true;
+                    leitor.TimerEmergencia?.Dispose();
                     leitor.TimerEmergencia = new System.Threading.Timer(TimerCallback, e.Dispositivo, 0, time);
                     manager.Processou(e.NumeroMensagem);
                 }
@@ -498,6 +501,7 @@ namespace DriverFaceService.Servico.Online
                 {
                     Utils.Logs("Não foi possível notificar o acesso a Senior, falha de comunicação", leitor.NumeroSerial);
                 }
+                System.Threading.Thread.EndCriticalRegion();
             }
         }
 
@@ -671,6 +675,10 @@ namespace DriverFaceService.Servico.Online
 
                     manager.DriverCliente.MsgEnvioSenior = new R06_01StatusDispositivo(e.NumeroMensagem, lstStatus);
                     manager.DriverCliente.EnviarPacote();
+                }
+                else
+                {
+                    manager.EnviarNack(0, (leitorFacial != null) ? "Equipamento não conectado" : "Equipamento não encontrado no Driver", e.NumeroMensagem);
                 }
             }
             catch (Exception ex)
