@@ -35,6 +35,26 @@ public class UsuariosLeitorTests
     }
 
     [Fact]
+    public void FotoPequenaDoRondaVaiAoLeitor()
+    {
+        var fotos = Directory.CreateTempSubdirectory().FullName;
+        try
+        {
+            using (var foto = new System.Drawing.Bitmap(64, 64))
+                foto.Save(Path.Combine(fotos, "1.jpg"), System.Drawing.Imaging.ImageFormat.Jpeg);
+            Assert.InRange(new FileInfo(Path.Combine(fotos, "1.jpg")).Length, 200, 2900);
+            using var e = new Execucao(argumentosSenior: "--fotos " + fotos);
+            e.ConectarLeitor();
+            e.Senior.Digitar("cartoes 1 0 1001");
+            e.Leitor.Esperar(@"<- \{""cmd"":""setuserinfo"",""enrollid"":1001,.*""backupnum"":50");
+        }
+        finally
+        {
+            Directory.Delete(fotos, true);
+        }
+    }
+
+    [Fact]
     public void ExclusaoDeCartoesRemoveUmUsuarioEDepoisTodos()
     {
         using var e = new Execucao();

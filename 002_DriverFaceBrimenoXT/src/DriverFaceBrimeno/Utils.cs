@@ -59,8 +59,9 @@ namespace DriverFaceBrimeno
                 cert.Close();
                 return new ASCIIEncoding().GetBytes(cript);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                LogError(ex, $"Erro ao ler o certificado [{caminho}]. [Utils/getCertificado]");
                 return null;
             }
 
@@ -116,11 +117,11 @@ namespace DriverFaceBrimeno
         {
             try
             {
-                var registroPai = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software", true);
-                var registroEmpresa = registroPai.OpenSubKey("Brimeno", true);
+                using var registroPai = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software", true);
+                using var registroEmpresa = registroPai.OpenSubKey("Brimeno", true);
                 if (registroEmpresa != null)
                 {
-                    var registro = registroEmpresa.OpenSubKey(NomeSistema, true);
+                    using var registro = registroEmpresa.OpenSubKey(NomeSistema, true);
 
                     if (registro != null)
                     {

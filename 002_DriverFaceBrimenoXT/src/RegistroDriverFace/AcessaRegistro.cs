@@ -14,11 +14,11 @@ namespace RegistroDriverFace
         {
             try
             {
-                RegistryKey chave = Registry.LocalMachine.OpenSubKey("Software", false);
-                chave = chave.OpenSubKey(empresa, false);
-                if (chave == null)
+                using RegistryKey software = Registry.LocalMachine.OpenSubKey("Software", false);
+                using RegistryKey chaveEmpresa = software.OpenSubKey(empresa, false);
+                if (chaveEmpresa == null)
                     return null;
-                chave = chave.OpenSubKey(NomeSistema, false);
+                using RegistryKey chave = chaveEmpresa.OpenSubKey(NomeSistema, false);
                 if (chave == null)
                     return null;
 

@@ -98,6 +98,7 @@ namespace DriverFaceBrimeno.Controller
         public byte NotificarEvento(int dispositivo, int gmt, Byte evento)
 
         {
+            byte numero = numeroMensagem;
             try
             {
                 NotificaEvento notificaEvento = new NotificaEvento();
@@ -109,14 +110,14 @@ namespace DriverFaceBrimeno.Controller
 
                 DriverCliente.MsgEnvioSenior = new M03_04NotificaEvento(numeroMensagem++, notificaEvento);
                 DriverCliente.EnviarPacote();
-                Utils.LogInfo(string.Format("Número da mensagem {0} Msg Inner Notificou Evento M03_04 Inner {1}  ", numeroMensagem, dispositivo));
+                Utils.LogInfo(string.Format("Número da mensagem {0} Msg Inner Notificou Evento M03_04 Inner {1}  ", numero, dispositivo));
             }
             catch (Exception ex)
             {
                 Utils.LogError(ex);
             }
 
-            return numeroMensagem;
+            return numero;
         }
     }
 

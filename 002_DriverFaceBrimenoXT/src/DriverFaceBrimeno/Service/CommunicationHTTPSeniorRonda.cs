@@ -81,7 +81,7 @@ namespace DriverFaceBrimeno.Service
                         if (fotoBase64.Substring(100, 50) == photoEmpty)
                             return null;
 
-                        Utils.LogSenior($"[RESPOSTA]: ..." + fotoBase64.Substring(3900, 100) + "...", "");
+                        Utils.LogSenior($"[RESPOSTA]: ..." + fotoBase64[Math.Min(3900, fotoBase64.Length)..Math.Min(4000, fotoBase64.Length)] + "...", "");
                     }
                     else
                     {
