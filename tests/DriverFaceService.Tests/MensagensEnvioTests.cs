@@ -39,7 +39,7 @@ public class MensagensEnvioTests
 
     [Theory]
     [MemberData(nameof(Mensagens))]
-    public void EnumerarDuasVezesDaOsMesmosBytesQueEscrever(string nome)
+    public void EnumerarEEscreverDuasVezesDaoOsMesmosBytes(string nome)
     {
         var esperado = Criar(nome).Escrever();
         var mensagem = Criar(nome);
@@ -47,6 +47,8 @@ public class MensagensEnvioTests
         Assert.Equal(esperado, mensagem.GetArrayBytes());
         Assert.Equal(esperado, mensagem.GetArrayBytes());
         Assert.Equal(esperado, mensagem.Escrever());
+        Assert.Equal(esperado, mensagem.Escrever());
+        Assert.Equal(esperado, mensagem.GetArrayBytes());
     }
 
     [Fact]

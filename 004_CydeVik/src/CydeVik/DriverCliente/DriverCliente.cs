@@ -991,8 +991,6 @@ public class DriverCliente
             var evento = new DesconectadoTentandoConectar(mensagem);
             if (OnDesconectado != null)
                 OnDesconectado(this, evento);
-            else
-                EnviarNack(0, "Comando não implementado no Driver.", 0);
         }
         catch
         {

@@ -173,7 +173,7 @@ namespace CydeVik.Entidades
             catch (Exception ex)
             {
                 LOG.LOGManager.GetInstance().GravaLogException(ex);
-                return new byte[0];
+                throw;
             }
         }
 
@@ -193,7 +193,7 @@ namespace CydeVik.Entidades
             catch (Exception ex)
             {
                 LOG.LOGManager.GetInstance().GravaLogException(ex);
-                return null;
+                throw;
             }
         }
     }

@@ -32,11 +32,11 @@ namespace CydeVik.LOG
         {
             try
             {
-                RegistryKey chave = Registry.LocalMachine.OpenSubKey("Software", true);
-                chave = chave.OpenSubKey("Brimeno", true);
-                if (chave != null)
+                using RegistryKey software = Registry.LocalMachine.OpenSubKey("Software", true);
+                using RegistryKey empresa = software.OpenSubKey("Brimeno", true);
+                if (empresa != null)
                 {
-                    chave = chave.OpenSubKey(Utils.NomeSistema, true);
+                    using RegistryKey chave = empresa.OpenSubKey(Utils.NomeSistema, true);
                     if (chave != null)
                     {
                         return (chave.GetValue("CaminhoInstalacao")).ToString() + "\\log\\";
@@ -54,7 +54,11 @@ namespace CydeVik.LOG
         {
             if (Log == null)
             {
-                Log = new LOGManager(); 
+                lock (objSenior)
+                {
+                    if (Log == null)
+                        Log = new LOGManager(); 
+                }
             }
             return Log;
         }
@@ -109,11 +113,11 @@ namespace CydeVik.LOG
             {
                 bool verificador = false;
 
-                RegistryKey chave = Registry.LocalMachine.OpenSubKey("Software", true);
-                chave = chave.OpenSubKey("Brimeno", true);
-                if (chave != null)
+                using RegistryKey software = Registry.LocalMachine.OpenSubKey("Software", true);
+                using RegistryKey empresa = software.OpenSubKey("Brimeno", true);
+                if (empresa != null)
                 {
-                    chave = chave.OpenSubKey(Utils.NomeSistema, true);
+                    using RegistryKey chave = empresa.OpenSubKey(Utils.NomeSistema, true);
                     if (chave != null)
                     {
                         return true;
@@ -245,7 +249,7 @@ namespace CydeVik.LOG
                     }
                     else
                     {
-                        numero -= 1;
+                        numero = Math.Max(numero - 1, 0);
                         break;
                     }
                 } while (!sair);
@@ -307,38 +311,41 @@ namespace CydeVik.LOG
 
         public void GravaLogException(System.Exception erro)
         {
-            try
+            lock (objSenior)
             {
-                PoolException.WaitOne();
-                Thread.BeginCriticalRegion();
-                ValidarViradaDeDia(ref dataException, ref numeroArquivoException);
-
-                string caminho = diretorioLog + "\\LOG_" + System.DateTime.Now.ToString("dd.MM") + "_TOPDRIVER_EXCEPTION.txt";
-                StreamWriter escreveLog = new System.IO.StreamWriter(caminho, true);
-
-                string mensagemLog = "LOG:" + DateTime.Now.ToString("HH:mm:ss fff") + " Erro: " + erro.Message;
-                escreveLog.WriteLine(mensagemLog);
-                escreveLog.WriteLine("Trace:" + DateTime.Now.ToString("HH:mm:ss fff") + " Trace: " + erro.StackTrace);
-                escreveLog.Close();
-
-                qtdBytesArquivoException += Encoding.UTF8.GetBytes(mensagemLog).Length;
-
-                if (qtdBytesArquivoException > maximoBytes)
+                try
                 {
-                    numeroArquivoException = numeroArquivoException == 50 ? numeroArquivoException : numeroArquivoException + 1;
-                    qtdBytesArquivoException = 0;
-                    /*troca o nome dos arquivos para ficar em ordem cascata */
-                    CascatarArquivo(caminho, numeroArquivoException);
+                    PoolException.WaitOne();
+                    Thread.BeginCriticalRegion();
+                    ValidarViradaDeDia(ref dataException, ref numeroArquivoException);
+
+                    string caminho = diretorioLog + "\\LOG_" + System.DateTime.Now.ToString("dd.MM") + "_TOPDRIVER_EXCEPTION.txt";
+                    using StreamWriter escreveLog = new System.IO.StreamWriter(caminho, true);
+
+                    string mensagemLog = "LOG:" + DateTime.Now.ToString("HH:mm:ss fff") + " Erro: " + erro.Message;
+                    escreveLog.WriteLine(mensagemLog);
+                    escreveLog.WriteLine("Trace:" + DateTime.Now.ToString("HH:mm:ss fff") + " Trace: " + erro.StackTrace);
+                    escreveLog.Close();
+
+                    qtdBytesArquivoException += Encoding.UTF8.GetBytes(mensagemLog).Length;
+
+                    if (qtdBytesArquivoException > maximoBytes)
+                    {
+                        numeroArquivoException = numeroArquivoException == 50 ? numeroArquivoException : numeroArquivoException + 1;
+                        qtdBytesArquivoException = 0;
+                        /*troca o nome dos arquivos para ficar em ordem cascata */
+                        CascatarArquivo(caminho, numeroArquivoException);
+                    }
+                    Thread.EndCriticalRegion();
                 }
-                Thread.EndCriticalRegion();
-            }
-            catch (Exception ex)
-            {
-                Console.WriteLine("Ocorreu um erro e não foi possível gravar a exception");
-            }
-            finally
-            {
-                PoolException.Release();
+                catch (Exception ex)
+                {
+                    Console.WriteLine("Ocorreu um erro e não foi possível gravar a exception");
+                }
+                finally
+                {
+                    PoolException.Release();
+                }
             }
         }
 

@@ -84,8 +84,8 @@ namespace CydeVik.DriverCliente.Envio
         /// <param name="dados">Dados que deve ser escrito na posicao</param>
         public void AcrescentarPacote(ref int posicao, ref byte[] montador, byte[] dados)
         {
-            Array.Reverse(dados);
             Array.Copy(dados, 0, montador, posicao, dados.Length);
+            Array.Reverse(montador, posicao, dados.Length);
             posicao = posicao + dados.Length;
         }
 

@@ -108,7 +108,7 @@ namespace CydeVik.DriverCliente.Recepcao
             catch (Exception ex)
             {
                 LOG.LOGManager.GetInstance().GravaLogException(ex);
-                return null;
+                throw;
             }
         }
     }
