@@ -162,13 +162,18 @@ public class DriverClienteTests : IDisposable
     [Fact]
     public void DepoisDeComandoDesconhecidoODriverReconectaEAutentica()
     {
-        driver.OnDesconectado += (s, e) => { }; // o serviço assina; sem assinante a CydeVik responde com Nack
         conexao.Send(Quadro(9, 9, 9)); // instrução 9, comando 9: a CydeVik não conhece
 
         Assert.True(servidor.Server.Poll(5_000_000, SelectMode.SelectRead), "o driver não reconectou");
         using var nova = servidor.AcceptSocket();
         nova.ReceiveTimeout = 5000;
         Assert.Equal(new byte[] { 1, 1 }, LerQuadro(nova)[6..8]); // M01_01
+        // sem assinante de OnDesconectado, nenhum Nack da desconexão (que abriria uma conexão a mais para ir)
+        nova.Send(Quadro(1, 1, 1, 0)); // R01_01
+        Thread.Sleep(1000);
+        Assert.False(servidor.Pending(), "o driver abriu outra conexão");
+        nova.ReceiveTimeout = 200;
+        Assert.Throws<SocketException>(() => nova.Receive(new byte[9]));
     }
 
     [Fact]
