@@ -70,7 +70,6 @@ public class ComandosDispositivoTests
         e.Senior.Digitar("fimemergencia 1");
         e.Leitor.Esperar(@"<- \{""cmd"":""setdevinfo"",""server_verify"":2");
         e.Senior.Esperar("<- M00_00Ack n=5 ");
-        Thread.Sleep(1500);
         e.Senior.Digitar("libera 1");
         e.Leitor.Esperar(@"<- \{""cmd"":""opendoor""");
         e.Senior.Esperar("<- M00_00Ack n=6 ");

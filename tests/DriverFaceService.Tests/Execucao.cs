@@ -151,7 +151,7 @@ public sealed class Processo : IDisposable
     /// <summary>Diz se alguma linha depois da última esperada casa com o padrão, sem esperar.</summary>
     public bool Houve(string padrao)
     {
-        lock (linhas) return linhas.Skip(lidas).Any(l => Regex.IsMatch(l, padrao));
+        return Quantas(padrao) > 0;
     }
 
     /// <summary>Quantas linhas depois da última esperada casam com o padrão, sem esperar.</summary>
