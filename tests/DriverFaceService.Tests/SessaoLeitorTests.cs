@@ -37,10 +37,7 @@ public class SessaoLeitorTests
     {
         using var e = new Execucao();
         var recebidas = new System.Collections.Concurrent.BlockingCollection<string>();
-        using var leitor = new WebSocketSharp.WebSocket($"ws://127.0.0.1:{e.PortaLeitor}/pub/chat");
-        leitor.OnMessage += (_, m) => recebidas.Add(m.Data);
-        leitor.Connect();
-        leitor.Send(@"{""cmd"":""reg"",""sn"":""LEITOR01"",""devinfo"":{""firmware"":""1.0""}}");
+        using var leitor = ConectarComReg(e.PortaLeitor, recebidas);
         e.Senior.Esperar(@"<- M03_04NotificaEvento .*dispositivo=1 .*tipoEvento=2");
 
         leitor.Send(@"{""ret"":""comandonovo"",""result"":true}");
@@ -51,6 +48,23 @@ public class SessaoLeitorTests
         leitor.Send(@"{""cmd"":""senduser"",""enrollid"":""1002"",""name"":""Bia"",""backupnum"":11,""record"":8106607}");
         e.Senior.Esperar(@"<- M03_04NotificaEvento .*dispositivo=1 .*tipoEvento=3");
         Assert.False(SendUserOk(recebidas), "o cartão perdido foi confirmado ao leitor");
+    }
+
+    /// <summary>
+    /// Conecta e envia reg, e conecta de novo se o driver não responde, como o leitor faz: na WebSocketSharp sobre .NET,
+    /// uma mensagem que chega antes do fim do OnOpen do servidor derruba a sessão.
+    /// </summary>
+    private static WebSocketSharp.WebSocket ConectarComReg(int porta, System.Collections.Concurrent.BlockingCollection<string> recebidas)
+    {
+        for (var tentativa = 1; ; tentativa++)
+        {
+            var leitor = new WebSocketSharp.WebSocket($"ws://127.0.0.1:{porta}/pub/chat");
+            leitor.OnMessage += (_, m) => recebidas.Add(m.Data);
+            leitor.Connect();
+            leitor.Send(@"{""cmd"":""reg"",""sn"":""LEITOR01"",""devinfo"":{""firmware"":""1.0""}}");
+            if (recebidas.TryTake(out _, 5000) || tentativa == 3) return leitor;
+            ((IDisposable)leitor).Dispose();
+        }
     }
 
     private static bool SendUserOk(System.Collections.Concurrent.BlockingCollection<string> recebidas)
